@@ -28,7 +28,7 @@ public class LiveBullet : MonoBehaviour
     private void end()
     {
         // The bullet goes back to the pool instead of being destroyed, so it can be reused.
-        LiveLocalPool.Instance.Destroy(gameObject);
+        LivePool.Instance.Destroy(gameObject);
     }
 
     private IEnumerator DeleyDestroy()

@@ -565,6 +565,7 @@ public class LiveGameManager : Photon.MonoBehaviour, IPunObservable
 				LiveStaticValue.SetStrength(LivePlayerManager.LocalPlayerInstance.GetComponent<LivePlayerManager>().Strength);
 				LiveStaticValue.SetPlayerKillCount(playerKillCount);
 				LivePlayerManager.LocalPlayerInstance.GetComponent<LivePropsManager>().OnDisConn();
+				LiveStaticValue.SetClientReconnectAndRejoin(true);
 		}
 
 		public void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)

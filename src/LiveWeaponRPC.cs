@@ -56,7 +56,7 @@ public class LiveWeaponRPC : MonoBehaviour {
     {
         // Effect comes from the local pool, so each client spawns its own bullet visual rather
         // than a networked object.
-        GameObject _bullte = LiveLocalPool.Instance.Instantiate("Net_Other/BulletGun2", createPosi, Quaternion.identity);
+        GameObject _bullte = LivePool.Instance.Instantiate("Net_Other/BulletGun2", createPosi, Quaternion.identity);
         _bullte.GetComponent<LiveBullet>().bulletMove(hitPosi, time);
     }
 }
