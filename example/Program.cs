@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -13,7 +14,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Pointer = UnityEngine.EventSystems.Pointer;
 
-static class Program
+public static class Program
 {
     const float Dt = 1 / 30f;
     const int CommandFrames = 3;
@@ -50,39 +51,61 @@ static class Program
 
     static readonly Dictionary<string, Peer> peers = new Dictionary<string, Peer>();
     static readonly List<string> loaded = new List<string>();
+    static readonly List<(FieldInfo field, object value)> statics = new List<(FieldInfo, object)>();
     static Changes changes;
 
     static int Main()
     {
         Console.OutputEncoding = Encoding.UTF8;
-        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        Engine.DataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.GetFullPath(".gamedata");
-        Engine.SceneLoaded += s => loaded.Add(s);
-        GameScenes.Register();
-        changes = new Changes();
-        Start();
+        Boot(Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? System.IO.Path.GetFullPath(".gamedata"));
         Console.WriteLine("type 'help' for the commands");
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
             line = line.Trim();
-            if (line.Length == 0 || line.StartsWith("#"))
+            if (line.Length > 0 && !line.StartsWith("#"))
             {
-                continue;
+                Do(line);
             }
-            Console.WriteLine("> " + line);
-            try
-            {
-                Command(Split(line));
-            }
-            catch (Exception e)
-            {
-                Console.WriteLine("error: " + e.Message);
-            }
-            changes.Print();
         }
         return 0;
     }
+
+    /// <summary>A fresh engine and game (static fields as a new process has them), then "Launcher"; tests boot this way.</summary>
+    public static void Boot(string dataDir)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Engine.Reset();
+        Engine.DataDir = dataDir;
+        peers.Clear();
+        if (statics.Count == 0)
+        {
+            Engine.SceneLoaded += s => loaded.Add(s);
+            SnapshotStatics(typeof(LauncherStart).Assembly);
+        }
+        ResetStatics();
+        loaded.Clear();
+        GameScenes.Register();
+        changes = new Changes();
+        Start();
+    }
+
+    /// <summary>One typed command, then what it changed.</summary>
+    public static void Do(string line)
+    {
+        Console.WriteLine("> " + line);
+        try
+        {
+            Command(Split(line));
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("error: " + e.Message);
+        }
+        changes.Print();
+    }
+
+    public static Peer GetPeer(string name) => peers[name];
 
     static void Start()
     {
@@ -113,7 +136,8 @@ static class Program
 
     static void Command(string[] a)
     {
-        string rest = a.Length > 1 ? string.Join(" ", a.Skip(1)) : "";
+        var w = a.Skip(1).ToList();
+        string rest = string.Join(" ", w);
         switch (a[0])
         {
             case "help":
@@ -123,29 +147,26 @@ static class Program
                 Run(F(a[1]));
                 return;
             case "click":
-                Pointer.Click(Obj(a[1]));
+                Note(Pointer.Click(Path(w)), "nothing took the click");
                 break;
             case "type":
-                var input = Obj(a[1]).GetComponent<InputField>();
-                input.text = a.Length > 2 ? string.Join(" ", a.Skip(2)) : "";
+                var input = Comp<InputField>(Path(w));
+                input.text = string.Join(" ", w);
                 input.onEndEdit.Invoke(input.text);
                 break;
             case "select":
-                Obj(a[1]).GetComponent<Dropdown>().value = int.Parse(a[2]);
+                Comp<Dropdown>(Path(w)).value = int.Parse(w[0]);
                 break;
             case "toggle":
-                var toggle = Obj(a[1]);
-                if (toggle.GetComponent<Toggle>() == null)
-                {
-                    throw new Exception(a[1] + " has no Toggle");
-                }
-                Pointer.Click(toggle);
+                var toggle = Comp<Toggle>(Path(w));
+                Note(Pointer.Click(toggle.gameObject), "the toggle took no click");
                 break;
             case "slide":
-                Obj(a[1]).GetComponent<Slider>().value = F(a[2]);
+                Comp<Slider>(Path(w)).value = F(w[0]);
                 break;
             case "drag":
-                Pointer.Drag(Obj(a[1]), Obj(a[2]));
+                var from = Path(w);
+                Note(Pointer.Drag(from, Path(w)), "nothing took the drop");
                 break;
             case "key":
                 Input.PressKey(a[1]);
@@ -201,7 +222,7 @@ static class Program
                 Console.WriteLine(File.Exists(PlayerPrefs.FilePath) ? File.ReadAllText(PlayerPrefs.FilePath) : "(no PlayerPrefs saved)");
                 return;
             case "show":
-                Show(Obj(a[1]));
+                Show(Path(w));
                 return;
             case "restart":
                 Restart();
@@ -274,14 +295,37 @@ static class Program
         Frames(CommandFrames);
     }
 
-    static GameObject Obj(string path)
+    // The object named by the fewest leading words that form an existing path (so names may hold spaces); the words are used up.
+    static GameObject Path(List<string> words)
     {
-        var go = GameScenes.Find(path);
-        if (go == null)
+        for (int k = 1; k <= words.Count; k++)
         {
-            throw new Exception("no object " + path);
+            var go = GameScenes.Find(string.Join(" ", words.Take(k)));
+            if (go != null)
+            {
+                words.RemoveRange(0, k);
+                return go;
+            }
         }
-        return go;
+        throw new Exception("no object " + (words.Count > 0 ? words[0] : "(no path given)"));
+    }
+
+    static T Comp<T>(GameObject go) where T : Component
+    {
+        var c = go.GetComponent<T>();
+        if (c == null)
+        {
+            throw new Exception(go.name + " has no " + typeof(T).Name);
+        }
+        return c;
+    }
+
+    static void Note(bool done, string otherwise)
+    {
+        if (!done)
+        {
+            Console.WriteLine("  " + otherwise);
+        }
     }
 
     static float F(string s)
@@ -405,26 +449,36 @@ static class Program
         }
         PhotonNetwork.Disconnect();
         Frames(CommandFrames);
-        ResetStatics(typeof(LauncherStart).Assembly);
+        ResetStatics();
         Console.WriteLine("restarted");
         Start();
     }
 
-    static void ResetStatics(Assembly game)
+    // The game's static fields as a fresh process has them: values, or a new empty object of the initial one's type.
+    static void SnapshotStatics(Assembly game)
     {
         foreach (var type in game.GetTypes())
         {
-            var fields = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                .Where(f => !f.IsLiteral && !f.IsInitOnly).ToList();
-            if (type.IsGenericTypeDefinition || type.Name.Contains("<") || fields.Count == 0)
+            if (type.IsGenericTypeDefinition || type.Name.Contains("<"))
             {
                 continue;
             }
-            foreach (var f in fields)
+            RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                if (!f.IsLiteral && !f.IsInitOnly)
+                {
+                    statics.Add((f, f.GetValue(null)));
+                }
             }
-            type.TypeInitializer?.Invoke(null, null);
+        }
+    }
+
+    static void ResetStatics()
+    {
+        foreach (var (f, v) in statics)
+        {
+            f.SetValue(null, v == null || v is string || v.GetType().IsValueType ? v : Activator.CreateInstance(v.GetType()));
         }
     }
 

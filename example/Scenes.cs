@@ -29,14 +29,11 @@ public static class GameScenes
     static readonly string[] PropIds = { "1001", "1004", "1002", "1011", "1003", "1012", "1005", "1013", "2010", "2011", "2012",
         "2015", "2016", "2017", "0001", "0002", "0003", "0004", "0005", "0006", "0007", "0008", "0009" };
 
-    public static readonly string[] Layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Player", "Ground",
-        "", "", "House", "Obstacle", "", "", "Props" };
-
     public static void Register()
     {
-        for (int i = 0; i < Layers.Length; i++)
+        foreach (var layer in new[] { (8, "Player"), (9, "Ground"), (12, "House"), (13, "Obstacle"), (16, "Props") })
         {
-            Engine.LayerNames[i] = Layers[i];
+            Engine.LayerNames[layer.Item1] = layer.Item2;
         }
         Engine.RegisterScene("Launcher", Launcher);
         Engine.RegisterScene("LauncherFast", Launcher);
@@ -80,13 +77,9 @@ public static class GameScenes
         var canvas = MakeCanvas();
         var view = UI("LauncherView", canvas);
         var btns = UI("Btns", view);
-        foreach (var b in new[] { "MatchingBtn:匹配", "SkinBtn:皮肤", "RankBtn:排行", "FriendBtn:好友", "ExitBtn:退出" })
-        {
-            Btn(btns, b.Split(':')[0], b.Split(':')[1]);
-        }
+        Buttons(btns, "MatchingBtn:匹配", "SkinBtn:皮肤", "RankBtn:排行", "FriendBtn:好友", "ExitBtn:退出");
         Txt(Btn(btns, "Gold").transform, "GoldText");
-        Txt(btns, "Version");
-        Txt(btns, "PlayerName");
+        Texts(btns, "Version", "PlayerName");
         Drop(btns, "DropdownServer", "国服", "亚洲", "日本", "美国", "默认");
         var input = UI("InputName", btns, false);
         UI("InputField", input).Add<InputField>();
@@ -109,10 +102,7 @@ public static class GameScenes
         ui.dropMode.onValueChanged.AddListener(_ => ui.OnModeValueChanged());
 
         var rank = UI("RankItem", canvas);
-        foreach (var n in new[] { "RankText", "NameText", "BestCountText", "KillCountText", "PlayCount", "BestProportion" })
-        {
-            Txt(rank, n);
-        }
+        Texts(rank, "RankText", "NameText", "BestCountText", "KillCountText", "PlayCount", "BestProportion");
         rank.Add<RankItemView>();
         Dialogs(canvas);
         var bmob = Go("TestBmob");
@@ -135,10 +125,7 @@ public static class GameScenes
 
         var canvas = MakeCanvas();
         var over = UI("GameOver", canvas, false);
-        foreach (var n in new[] { "Title", "PlayerName", "Ranking", "KillCount", "Gold" })
-        {
-            Txt(over, n);
-        }
+        Texts(over, "Title", "PlayerName", "Ranking", "KillCount", "Gold");
         var overUI = over.Add<LiveGameOverUI>();
         var miniMap = UI("MiniMap", canvas).Add<bl_MiniMap>();
 
@@ -179,7 +166,7 @@ public static class GameScenes
         Go("Blood", cam, active: false).Add<SpriteRenderer>(s => s.sprite = Blank("Blood"));
         cam.Add<LiveCameraControl>();
 
-        var props = canvas.Add<LivePropsUI>();
+        canvas.Add<LivePropsUI>();
         var tool = UI("Tool", canvas);
         var quick = UI("ListTool", tool);
         foreach (var n in new[] { "Food", "Medicine", "Weapons", "Weapons1", "Weapons2", "Weapons3" })
@@ -187,20 +174,14 @@ public static class GameScenes
             Slot(quick, n, PropType.tool, false);
         }
         var mic = Img(tool, "mic").transform;
-        var micChild = UI("Child", mic, false);
-        foreach (var b in new[] { "Btn1:风险高，伤害大，谨慎入坑！", "Btn2:不要太自信，不宜冲锋陷阵", "Btn3:找准时机，可开启团战！" })
-        {
-            Btn(micChild, b.Split(':')[0], b.Split(':')[1]);
-        }
+        Buttons(UI("Child", mic, false), "Btn1:风险高，伤害大，谨慎入坑！", "Btn2:不要太自信，不宜冲锋陷阵", "Btn3:找准时机，可开启团战！");
         var pack = UI("Packge", canvas, false);
         for (int i = 0; i < 10; i++)
         {
             Slot(pack, "PropItem (" + i + ")", i < 6 ? PropType.tool : i < 8 ? PropType.remoteWeapon : i == 8 ? PropType.defHead : PropType.defBody, true);
         }
-        Txt(pack, "Name");
-        Txt(pack, "Remark");
-        Btn(pack, "Drop", "丢弃");
-        Btn(pack, "Use", "使用");
+        Texts(pack, "Name", "Remark");
+        Buttons(pack, "Drop:丢弃", "Use:使用");
         var weapons = UI("ListTool", UI("Weapons", canvas));
         Slot(weapons, "Weapon1", PropType.remoteWeapon, false);
         Slot(weapons, "Weapon2", PropType.remoteWeapon, false);
@@ -281,8 +262,7 @@ public static class GameScenes
         var confirm = UI("ConfirmBoxUI", canvas);
         var box = UI("Box", confirm, false);
         Txt(box, "Text");
-        Btn(box, "YesBtn", "是");
-        Btn(box, "NoBtn", "否");
+        Buttons(box, "YesBtn:是", "NoBtn:否");
         confirm.Add<LiveConfirmBoxUI>();
     }
 
@@ -290,8 +270,7 @@ public static class GameScenes
     {
         var t = UI(name, parent);
         Img(t, "Icon").sprite = Blank("kong");
-        Txt(t, "Name");
-        Txt(t, "Count");
+        Texts(t, "Name", "Count");
         if (packge)
         {
             t.Add<Toggle>();
@@ -342,8 +321,8 @@ public static class GameScenes
                 });
             }
         }
-        Throws("Net_Weapon/SA_Wep_Grenade", "0007", "手榴弹", "Sprite/shoulei", 0.8f, 2);
-        Throws("Net_Weapon/SA_Wep_SmokeGrenade", "0008", "烟雾弹", "Sprite/yanwu", 0, 10);
+        Throws("Net_Weapon/SA_Wep_Grenade", "0007", "手榴弹", "Sprite/shoulei", 0.8f, 6);
+        Throws("Net_Weapon/SA_Wep_SmokeGrenade", "0008", "烟雾弹", "Sprite/yanwu", 0, 6);
         foreach (var s in new[] { "Sprite/kong", "Sprite/quan" })
         {
             SpritePrefab(s);
@@ -489,7 +468,12 @@ public static class GameScenes
         t.Add<AudioSource>();
         t.Add<LiveWeaponRPC>();
         var view = t.Add<PhotonTransformView>();
-        var w = t.Add<LiveWeaponThrows>(x => x.audio1 = Clip("ThrowHit"));
+        var w = t.Add<LiveWeaponThrows>(x =>
+        {
+            x.audio1 = Clip("ThrowHit");
+            x.forceForward = 7; // about 11 units whatever the hold time: range = 2 * forceForward * forceUp / g
+            x.forceUp = 8;
+        });
         SetWeapon(w, id, name, name, icon, EquipmentType.Throwing, 0.5f, hit, range, 1, 8, 100, 18, 1, 0);
         View(t, 0, view);
     }
@@ -640,6 +624,23 @@ public static class GameScenes
     static Text Txt(Transform parent, string name, string text = "")
     {
         return UI(name, parent).Add<Text>(x => x.text = text);
+    }
+
+    static void Texts(Transform parent, params string[] names)
+    {
+        foreach (var n in names)
+        {
+            Txt(parent, n);
+        }
+    }
+
+    // "Name:Label" each
+    static void Buttons(Transform parent, params string[] buttons)
+    {
+        foreach (var b in buttons)
+        {
+            Btn(parent, b.Split(':')[0], b.Split(':')[1]);
+        }
     }
 
     static Image Img(Transform parent, string name, bool active = true)

@@ -27,7 +27,8 @@ public class LivePlayerUI : MonoBehaviour
 
     void Update()
     {
-        if (target == null)
+        // 目标被销毁或回收进对象池（离开房间、断线）时一并移除
+        if (target == null || !target.gameObject.activeInHierarchy)
         {
             Destroy(gameObject);
             return;

@@ -189,7 +189,10 @@ public class Peer
     public Room CreateRoom(string name, Hashtable props, byte maxPlayers, int playerTtl)
     {
         if (room != null || PhotonCloud.Find(name) != null) return null;
-        var r = new Room(name, new RoomOptions { CustomRoomProperties = props, MaxPlayers = maxPlayers, PlayerTtl = playerTtl });
+        var r = new Room(name, new RoomOptions
+        {
+            CustomRoomProperties = props, CustomRoomPropertiesForLobby = props?.Keys.Select(k => k.ToString()).ToArray(), MaxPlayers = maxPlayers, PlayerTtl = playerTtl
+        });
         PhotonCloud.Rooms.Add(r);
         PhotonCloud.Join(r, Player);
         return r;

@@ -10,13 +10,13 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
-public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
+public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting }
 
-public enum CloudRegionCode { eu, us, asia, jp, none, cn }
+public enum CloudRegionCode { us, asia, jp, none, cn }
 
 public enum DisconnectCause { ExceptionOnConnect = 1023, DisconnectByClientTimeout = 1040 }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered }
 
 public static class NetworkingPeer
 {
@@ -30,7 +30,6 @@ public static class SceneManagerHelper
 
 public class TypedLobby
 {
-    public string Name;
 }
 
 public class RoomOptions
@@ -233,7 +232,7 @@ public static class PhotonNetwork
     {
         var r = PhotonCloud.Rooms.FirstOrDefault(x => x.IsOpen && x.IsVisible && !x.Full
             && (expectedMaxPlayers == 0 || x.MaxPlayers == expectedMaxPlayers)
-            && (expectedCustomRoomProperties == null || expectedCustomRoomProperties.All(kv => Equals(x.CustomProperties[kv.Key], kv.Value))));
+            && (expectedCustomRoomProperties == null || expectedCustomRoomProperties.All(kv => x.lobbyProps.Contains(kv.Key) && Equals(x.CustomProperties[kv.Key], kv.Value))));
         if (r != null) Enter(r, null, false);
         else Failed("OnPhotonRandomJoinFailed", 32760, "No match found");
     });
@@ -313,7 +312,7 @@ public static class PhotonNetwork
             foreach (var b in r.buffer.Where(b => b.sender != player.ID).ToList())
             {
                 var v = PhotonView.Find(b.view);
-                if (v != null) Exec(v, b.method, b.args, r.Get(b.sender));
+                if (v != null) PhotonCloud.Safe(() => Exec(v, b.method, b.args, r.Get(b.sender)));
             }
         });
     }
@@ -339,6 +338,7 @@ public static class PhotonNetwork
         var r = room;
         var p = masterClientPlayer;
         if (r == null || p == null || p.room != r || p.IsInactive) return false;
+        if (r.masterId == p.ID) return true;
         r.masterId = p.ID;
         PhotonCloud.SendToPeers(r, "Master " + p);
         Answer(() => { if (room == r) Engine.SendToAll("OnMasterClientSwitched", p); });
@@ -493,7 +493,7 @@ public static class PhotonNetwork
             else if (to.peer != null && to.room == r && !to.IsInactive) to.peer.Received.Add(line);
             return;
         }
-        if (target == PhotonTargets.AllBuffered || target == PhotonTargets.OthersBuffered || target == PhotonTargets.AllBufferedViaServer)
+        if (target == PhotonTargets.AllBuffered || target == PhotonTargets.OthersBuffered)
             r.buffer.Add(new BufRpc { view = v.viewID, method = method, args = args, sender = me.ID });
         if (target == PhotonTargets.MasterClient)
         {
@@ -503,8 +503,6 @@ public static class PhotonNetwork
         }
         PhotonCloud.SendToPeers(r, line);
         if (target == PhotonTargets.All || target == PhotonTargets.AllBuffered) Exec(v, method, args, me);
-        else if (target == PhotonTargets.AllViaServer || target == PhotonTargets.AllBufferedViaServer)
-            Answer(() => { if (v != null) Exec(v, method, args, me); });
     }
 
     // Calls the [PunRPC] methods of that name and argument count on the view's MonoBehaviours (also on inactive objects).

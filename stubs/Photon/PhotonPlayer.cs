@@ -54,6 +54,7 @@ public class Room
     internal readonly List<NetObj> cache = new List<NetObj>();
     internal readonly List<BufRpc> buffer = new List<BufRpc>();
     internal int nextActor = 1, masterId, sceneSub;
+    internal readonly object[] lobbyProps;
 
     internal Room(string name, RoomOptions o)
     {
@@ -62,6 +63,7 @@ public class Room
         IsVisible = o.IsVisible;
         MaxPlayers = o.MaxPlayers;
         PlayerTtl = o.PlayerTtl;
+        lobbyProps = o.CustomRoomPropertiesForLobby ?? new string[0];
         if (o.CustomRoomProperties != null)
             foreach (var kv in o.CustomRoomProperties) CustomProperties[kv.Key] = kv.Value;
     }

@@ -111,7 +111,6 @@ public class PhotonStream
     int next;
 
     public bool isWriting { get; }
-    public bool isReading => !isWriting;
     public int Count => data.Count;
 
     internal PhotonStream(bool write, object[] values)

@@ -129,7 +129,7 @@ public static class Pointer
     /// <summary>Down on from, begin drag, drag, exit from / enter to, up, drop on to (pointerDrag = from), end drag.</summary>
     public static bool Drag(GameObject from, GameObject to)
     {
-        if (!Usable(from) || !Usable(to)) return false;
+        if (!Usable(from)) return false;
         Down(from);
         var ev = pressed;
         ev.pointerDrag = Handler<IDragHandler>(from) ?? Handler<IBeginDragHandler>(from);
@@ -141,6 +141,8 @@ public static class Pointer
             ev.position = Pos(to);
             Run<IDragHandler>(ev.pointerDrag, x => x.OnDrag(ev));
         }
+        // The target may only show up once the drag has begun (a drop area).
+        if (!Usable(to)) { Up(from); if (ev.pointerDrag != null) Run<IEndDragHandler>(ev.pointerDrag, x => x.OnEndDrag(ev)); return false; }
         var common = from.transform;
         while (common != null && !to.transform.IsChildOf(common)) common = common.parent;
         for (var t = from.transform; t != common; t = t.parent) Run<IPointerExitHandler>(t.gameObject, x => x.OnPointerExit(ev));
