@@ -40,6 +40,7 @@ public static class Program
   peer state NAME VIEWID VALUES       serialized state from the peer (typed values as above)
   peer move NAME VIEWID X Y Z         the peer moves one of its objects
   peer load NAME SCENE        the peer, as master, loads a scene for the room
+  peer prop NAME KEY VALUE    the peer sets one of its player properties (typed value, e.g. livePing i:120, team i:1)
   peer leave NAME             the peer leaves its room
   peer sent NAME              everything this client sent the peer
   server off|on               the cloud stops / resumes answering room operations
@@ -280,6 +281,9 @@ public static class Program
             case "load":
                 peer.LoadLevel(a[3]);
                 break;
+            case "prop":
+                peer.Player.CustomProperties[a[3]] = Arg(a[4]);
+                break;
             case "leave":
                 peer.Leave();
                 break;
@@ -409,6 +413,10 @@ public static class Program
                 {
                     Value(values, p, prop.GetValue(c));
                 }
+            }
+            if (c is Renderer r && r.sharedMaterial != null)
+            {
+                values.Add("material=" + r.sharedMaterial.shader?.name + " " + r.sharedMaterial.color);
             }
             Console.WriteLine("    " + c.GetType().Name + ": " + string.Join(", ", values));
         }

@@ -104,7 +104,7 @@ public static class GameScenes
         var rank = UI("RankItem", canvas);
         Texts(rank, "RankText", "NameText", "BestCountText", "KillCountText", "PlayCount", "BestProportion");
         rank.Add<RankItemView>();
-        Dialogs(canvas);
+        Dialogs();
         var bmob = Go("TestBmob");
         bmob.Add<BmobUnity>();
         bmob.Add<TestBmob>();
@@ -230,7 +230,7 @@ public static class GameScenes
         setting.languageDropdown.onValueChanged.AddListener(_ => setting.LanguageDropChange());
         setting.btnLeft = btnLeft;
         setting.btnRight = btnRight;
-        Dialogs(canvas);
+        Dialogs();
     }
 
     static void House(Transform scene, string name, float x, float z, bool best)
@@ -254,8 +254,17 @@ public static class GameScenes
         return new[] { Go("P1", parent, 50, 0, 50), Go("P2", parent, 80, 0, 50), Go("P3", parent, 80, 0, 80), Go("P4", parent, 50, 0, 80) };
     }
 
-    static void Dialogs(Transform canvas)
+    // The message and confirm boxes are resident (DontDestroyOnLoad, as LiveErrorMessageUI says), so a message shown just
+    // before a scene load stays in sight: built once, under a root of their own ("Canvas" is the scene's, found by name).
+    static void Dialogs()
     {
+        if (UnityEngine.Object.FindObjectOfType<LiveErrorMessageUI>() != null)
+        {
+            return;
+        }
+        var canvas = UI("Dialogs", null);
+        canvas.Add<Canvas>();
+        UnityEngine.Object.DontDestroyOnLoad(canvas.gameObject);
         var error = UI("ErrorMessageUI", canvas);
         Txt(UI("MessageBox", error, false), "Text");
         error.Add<LiveErrorMessageUI>();
@@ -307,7 +316,7 @@ public static class GameScenes
             }
             else if (pp.PropType == PropType.defBody || pp.PropType == PropType.defHead)
             {
-                int level = id[3] - '0';
+                int level = (id[3] - '0') % 5 + 1; // 2010-2012 and 2015-2017: Lv1-3
                 Prefab(pp.ShowItemPath).Add<LiveDefBase>(d =>
                 {
                     d.defId = id;

@@ -27,13 +27,21 @@ public class LivePlayerUI : MonoBehaviour
 
     void Update()
     {
-        // 目标被销毁或回收进对象池（离开房间、断线）时一并移除
-        if (target == null || !target.gameObject.activeInHierarchy)
+        // 目标被销毁时一并移除；回收进对象池（断线）时隐藏，重连后同一对象再启用时重新显示
+        if (target == null)
         {
             Destroy(gameObject);
             return;
         }
-        Refresh();
+        bool shown = target.gameObject.activeInHierarchy;
+        foreach (Transform child in transform)
+        {
+            child.gameObject.SetActive(shown);
+        }
+        if (shown)
+        {
+            Refresh();
+        }
     }
 
     private void Refresh()

@@ -37,4 +37,17 @@ public abstract class HostTest : IDisposable
     protected static bool Active(string path) => Find(path).activeInHierarchy;
 
     protected static bool Logged(string part) => Engine.Console.Any(l => l.Contains(part));
+
+    /// <summary>Registers "alice", matches with peer "bob" (this client is master), waits for GameSceneBig and the landing.</summary>
+    protected static LivePlayerManager EnterMatch()
+    {
+        const string B = "Canvas/LauncherView/Btns/";
+        Do("wait 2", "type " + B + "InputName/InputField alice", "click " + B + "InputName/EnterName", "peer add bob",
+            "click " + B + "MatchingBtn", "peer join bob", "wait 10.5");
+        for (int i = 0; i < 50 && !(LivePlayerManager.LocalPlayerInstance?.GetComponent<LivePlayerManager>().playerIsGround ?? false); i++)
+        {
+            Do("wait 0.1");
+        }
+        return LivePlayerManager.LocalPlayerInstance.GetComponent<LivePlayerManager>();
+    }
 }

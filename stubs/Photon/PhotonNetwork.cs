@@ -309,7 +309,7 @@ public static class PhotonNetwork
             if (room != r) return;
             foreach (var o in r.cache.ToList())
                 if (!o.local) Spawn(o, null, null);
-            foreach (var b in r.buffer.Where(b => b.sender != player.ID).ToList())
+            foreach (var b in r.buffer.ToList())
             {
                 var v = PhotonView.Find(b.view);
                 if (v != null) PhotonCloud.Safe(() => Exec(v, b.method, b.args, r.Get(b.sender)));

@@ -165,11 +165,11 @@ public static class Physics
         touching.Clear();
     }
 
-    internal static List<Collider> Live()
+    internal static List<Collider> Live(int layerMask = AllLayers)
     {
         var r = new List<Collider>();
         foreach (var go in Engine.objects)
-            if (go.activeInHierarchy)
+            if ((layerMask & (1 << go.layer)) != 0 && go.activeInHierarchy)
                 foreach (var c in go.comps) if (c is Collider col && col.enabled) r.Add(col);
         return r;
     }
@@ -187,7 +187,7 @@ public static class Physics
         var d = direction.normalized;
         bool trig = HitsTriggers(queryTriggerInteraction), found = false;
         float best = maxDistance;
-        foreach (var c in Live())
+        foreach (var c in Live(layerMask))
         {
             if ((layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && !trig) continue;
             if (RayHit(c, origin, d, out float t, out Vector3 n) && t <= best)
