@@ -230,7 +230,8 @@ public static class PhotonNetwork
 
     public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers) => RoomOp(() =>
     {
-        var r = PhotonCloud.Rooms.FirstOrDefault(x => x.IsOpen && x.IsVisible && !x.Full
+        // A room that still holds this client as inactive is one to rejoin, not to join again as a new player.
+        var r = PhotonCloud.Rooms.FirstOrDefault(x => x.IsOpen && x.IsVisible && !x.Full && Slot(x.Name) == null
             && (expectedMaxPlayers == 0 || x.MaxPlayers == expectedMaxPlayers)
             && (expectedCustomRoomProperties == null || expectedCustomRoomProperties.All(kv => x.lobbyProps.Contains(kv.Key) && Equals(x.CustomProperties[kv.Key], kv.Value))));
         if (r != null) Enter(r, null, false);
