@@ -12,6 +12,8 @@ public class LivePlayerUI : MonoBehaviour
 
     void Awake()
     {
+        // 放进场景的 Canvas，LivePlayerManager 随后把它排到最前（最先绘制）
+        transform.SetParent(GameObject.Find("Canvas").transform, false);
         playerNameText = transform.Find("PlayerName").GetComponent<Text>();
         playerHealthSlider = transform.Find("Health").GetComponent<Slider>();
     }

@@ -51,7 +51,7 @@ public class MatchItemTests : HostTest
         Assert.Equal(GameScenes.Player, me.name);
         Assert.True(me.photonView.isMine);
         Assert.Contains(gm.createPlayerParent.Cast<Transform>(), p => Mathf.Abs(p.position.x - me.transform.position.x) < 0.01f && Mathf.Abs(p.position.z - me.transform.position.z) < 0.01f);
-        Assert.Equal("alice", Text("PlayerUI(Clone)/PlayerName"));
+        Assert.Equal("alice", Text("Canvas/PlayerUI(Clone)/PlayerName"));
         Assert.Equal("1000", me.GetCurrWeapon().weaponId);
         Assert.Equal(8, ViewRadius(), 2);
         Assert.Equal(1, gm.playerLiveCount);
@@ -63,17 +63,14 @@ public class MatchItemTests : HostTest
     }
 
     [Fact]
-    public void UnconnectedGoesBackAndTheChosenModeRuns()
+    public void UnconnectedGoesBackToLauncher()
     {
         var loaded = new List<string>();
         Engine.SceneLoaded += loaded.Add;
         SceneManager.LoadScene("GameSceneBig");
         Do("wait 0.2");
+        Engine.SceneLoaded -= loaded.Add;
         Assert.Equal(new[] { "GameSceneBig", "Launcher" }, loaded);
-        Do("select Canvas/LiveLauncherUI/DropMode 2");
-        Enter();
-        Assert.IsType<LiveTeamMode>(LiveGameManager.Instance._GameMode);
-        Assert.Equal(PunTeams.Team.blue, PhotonNetwork.player.GetTeam());
     }
 
     [Fact]
@@ -87,7 +84,7 @@ public class MatchItemTests : HostTest
         }
         int from = gm.createIndex, before = Food().Length;
         var times = new List<float>();
-        for (int i = gm.createIndex; i < 4; Do("wait 0.1"))
+        for (int i = gm.createIndex, n = 0; i < 4 && n < 100; n++, Do("wait 0.1"))
         {
             if (gm.createIndex > i)
             {

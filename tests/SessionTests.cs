@@ -113,7 +113,7 @@ public class SessionTests : HostTest
         Assert.True(PhotonNetwork.inRoom);
         Assert.Equal(before, State());
         Assert.StartsWith("80 ", before);
-        Assert.True(Active("PlayerUI(Clone)/PlayerName"));
+        Assert.True(Active("Canvas/PlayerUI(Clone)/PlayerName"));
     }
 
     [Fact]
@@ -217,7 +217,7 @@ public class SessionTests : HostTest
             "peer prop bob livePing i:10", "click " + B + "MatchingBtn", "wait 1", "peer load bob GameSceneBig");
         for (int i = 0; i < 3; i++)
         {
-            while (Bob.Received.Count(l => l.StartsWith("RPC MasterMessage")) <= i)
+            for (int n = 0; n < 50 && Bob.Received.Count(l => l.StartsWith("RPC MasterMessage")) <= i; n++)
             {
                 Do("wait 0.1");
             }
