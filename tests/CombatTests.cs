@@ -8,7 +8,7 @@ using Xunit;
 public class CombatTests : HostTest
 {
     const string W = "Canvas/Weapons/ListTool/", T = "Canvas/Tool/ListTool/", Over = "Canvas/GameOver/", Feed = "Canvas/SceneUI/KillMessage";
-    const string Msg = "Dialogs/ErrorMessageUI/MessageBox/Text", LeftBtn = "toggle Canvas/Setting/SettingPanel/AttackLeftToggle";
+    const string LeftBtn = "toggle Canvas/Setting/SettingPanel/AttackLeftToggle";
     LivePlayerManager me;
     Peer bob;
 
@@ -38,7 +38,7 @@ public class CombatTests : HostTest
 
     static string[] Texts(string parent, params string[] names) => names.Select(n => Text(parent + n)).ToArray();
 
-    static JsonNode Backend() => JsonNode.Parse(File.ReadAllText(BmobCloud.StorePath))["Player"][0];
+    static JsonNode Backend() => Store()["Player"][0];
 
     static int[] Result(JsonNode p) => new[] { (int)p["gold"], (int)p["killCount"], (int)p["winCount"], (int)p["playCount"] };
 
@@ -190,8 +190,8 @@ public class CombatTests : HostTest
     public void NonMasterTakesTheCircleFromTheStreamAndPoisonDrainsOutsideIt()
     {
         const string B = "Canvas/LauncherView/Btns/", Circle = "peer state bob 2 f:{0} f:3 v:{1} v:100,1,100 i:0 b:false f:20 f:0 f:0 b:false b:true f:450 v:0,0,0";
-        Do("wait 2", "type " + B + "InputName/InputField alice", "click " + B + "InputName/EnterName", "peer add bob", "peer room bob",
-            "click " + B + "MatchingBtn", "peer load bob GameSceneBig", "wait 3", "peer spawn bob", "peer rpc bob 1 ChangePlayerCountRPC i:1");
+        Register();
+        Do("peer add bob", "peer room bob", "click " + B + "MatchingBtn", "peer load bob GameSceneBig", "wait 3", "peer spawn bob", "peer rpc bob 1 ChangePlayerCountRPC i:1");
         me = LivePlayerManager.LocalPlayerInstance.GetComponent<LivePlayerManager>();
         var pc = PoisonCircleControl.Instance;
         Assert.False(PhotonNetwork.isMasterClient);

@@ -9,7 +9,7 @@ using Xunit;
 public class LauncherTests : HostTest
 {
     const string V = "Canvas/LauncherView/", B = V + "Btns/", Match = "click " + B + "MatchingBtn";
-    const string Msg = "Dialogs/ErrorMessageUI/MessageBox/Text", Box = "Dialogs/ConfirmBoxUI/Box/";
+    const string Box = "Dialogs/ConfirmBoxUI/Box/";
 
     [Fact]
     public void StartShowsVersionNoticeAndConnects()
@@ -172,14 +172,6 @@ public class LauncherTests : HostTest
         Assert.Equal("alice", Text(B + "PlayerName"));
         Assert.True(PhotonNetwork.insideLobby);
     }
-
-    // Waits for the menu's data, then registers a name.
-    static void Register(string name)
-    {
-        Do("wait 2", "type " + B + "InputName/InputField " + name, "click " + B + "InputName/EnterName", "wait 0.2");
-    }
-
-    JsonObject Store() => JsonNode.Parse(File.ReadAllText(BmobCloud.StorePath)).AsObject();
 
     // Edits the Bmob store file, then starts the host again on this data dir, as a new process would.
     void Reboot(Action<JsonObject> edit)

@@ -30,8 +30,6 @@ public class MatchItemTests : HostTest
 
     void Enter() => me = EnterMatch();
 
-    static string Msg() => Object.FindObjectOfType<LiveErrorMessageUI>().transform.Find("MessageBox/Text").GetComponent<Text>().text;
-
     static float Fill(string path) => Find(path).GetComponent<Image>().fillAmount;
 
     static string Sprite(string path) => Find(path).GetComponent<Image>().sprite.name;
@@ -58,7 +56,7 @@ public class MatchItemTests : HostTest
         Assert.Contains("RPC ChangePlayerCountRPC(view 1) [1]", Sent());
         Assert.Same(me.gameObject, gm.miniMap.m_Target);
         Assert.Equal(PhotonNetwork.room.Name, LiveStaticValue.GetRoomName());
-        var row = JsonNode.Parse(File.ReadAllText(BmobCloud.StorePath))["Player"].AsArray().Single(r => (string)r["playerName"] == "alice");
+        var row = Store()["Player"].AsArray().Single(r => (string)r["playerName"] == "alice");
         Assert.Equal(1, (int)row["playCount"]);
     }
 
@@ -154,17 +152,17 @@ public class MatchItemTests : HostTest
         Give("1005");
         Do("click " + W + "1", "joy AttackJoystick2 0 1", "wait 4.5", "joy AttackJoystick2 release");
         Assert.Equal("0/40", Text(W + "1/Count"));
-        Assert.Equal("弹药箱 数量不足！请先寻找 弹药箱", Msg());
+        Assert.Equal("弹药箱 数量不足！请先寻找 弹药箱", Text(Msg));
         Give("0003");
         Give("0003");
         Do("click " + Q + "Food", "wait 1.1");
         Assert.Equal("40/40", Text(W + "1/Count"));
         Do("click " + W + "1", "click " + Q + "Food");
-        Assert.Equal("近战武器可不能上子弹哦！", Msg());
+        Assert.Equal("近战武器可不能上子弹哦！", Text(Msg));
         Assert.False(Active("Canvas/UseImageObj"));
         Give("0001");
         Do("click " + Q + "Medicine", "move 1 0 0.3");
-        Assert.Equal("本道具需要保持站立状态使用。", Msg());
+        Assert.Equal("本道具需要保持站立状态使用。", Text(Msg));
         Assert.Equal("1", Text(Q + "Medicine/Count"));
         Give("0004");
         Give("0005");
@@ -179,7 +177,7 @@ public class MatchItemTests : HostTest
         Assert.Equal("0007", me.GetCurrWeapon().weaponId);
         Assert.Same(Props.rightHandPosi, me.GetCurrWeapon().transform.parent);
         Do("click " + Q + "Weapons", "wait 0.2");
-        Assert.Equal("当前手里正拿着投掷武器。", Msg());
+        Assert.Equal("当前手里正拿着投掷武器。", Text(Msg));
         Assert.Equal("1", Text(Q + "Weapons/Count"));
         Give("0009");
         Do("click " + Q + "Weapons1", "wait 2.1");
@@ -203,7 +201,7 @@ public class MatchItemTests : HostTest
         Assert.Equal("", Find(P + "0)").GetComponent<LivePropIconView>().propId);
         Assert.False(Active("Canvas/Drop"));
         Do("click Canvas/Packge/Drop");
-        Assert.Equal("请先选中物品！", Msg());
+        Assert.Equal("请先选中物品！", Text(Msg));
     }
 
     static LivePickupItem[] Meds() => Object.FindObjectsOfType<LivePickupItem>().Where(p => p.propId == "0001").ToArray();
@@ -225,7 +223,7 @@ public class MatchItemTests : HostTest
         Assert.Equal("", Text(P + "9)/Name"));
         Give("0001");
         Do("click " + Q + "Food", "drag " + P + "0) Canvas/Drop");
-        Assert.Equal("使用物品时不能丢弃物品", Msg());
+        Assert.Equal("使用物品时不能丢弃物品", Text(Msg));
         Assert.Empty(Meds());
     }
 

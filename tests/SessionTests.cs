@@ -213,8 +213,8 @@ public class SessionTests : HostTest
     public void UnansweredMasterIsReplacedByTheLowestPing()
     {
         const string B = "Canvas/LauncherView/Btns/";
-        Do("wait 2", "type " + B + "InputName/InputField alice", "click " + B + "InputName/EnterName", "peer add bob", "peer room bob",
-            "peer prop bob livePing i:10", "click " + B + "MatchingBtn", "wait 1", "peer load bob GameSceneBig");
+        Register();
+        Do("peer add bob", "peer room bob", "peer prop bob livePing i:10", "click " + B + "MatchingBtn", "wait 1", "peer load bob GameSceneBig");
         for (int i = 0; i < 3; i++)
         {
             for (int n = 0; n < 50 && Bob.Received.Count(l => l.StartsWith("RPC MasterMessage")) <= i; n++)
