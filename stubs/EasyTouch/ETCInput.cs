@@ -115,12 +115,6 @@ public static class ETCInput
         return b != null && b.up;
     }
 
-    public static bool GetButton(string name)
-    {
-        var b = Find(buttons, name);
-        return b != null && b.held;
-    }
-
     // Host side. Touch: the stick is held at (x, y) until Release; the first touch invokes onTouchStart.
     public static bool Touch(string joystick, float x, float y)
     {

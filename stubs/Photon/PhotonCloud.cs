@@ -117,7 +117,7 @@ public static class PhotonCloud
         {
             r.players.Remove(p);
             p.room = null;
-            gone = r.cache.Where(o => o.creator == p.ID).ToList();
+            gone = r.cache.Where(o => o.owner == p.ID).ToList();
             r.cache.RemoveAll(gone.Contains);
             r.buffer.RemoveAll(b => b.sender == p.ID || gone.Any(o => o.ids.Contains(b.view)));
             if (r.players.Count == 0) Rooms.Remove(r);
@@ -200,8 +200,6 @@ public class Peer
 
     public bool JoinRoom(string name) => PhotonCloud.Join(PhotonCloud.Find(name), Player);
 
-    public bool JoinLocalRoom() => PhotonCloud.Join(PhotonNetwork.room, Player);
-
     public void Leave()
     {
         if (room != null) PhotonCloud.Leave(room, Player, false);
@@ -212,7 +210,7 @@ public class Peer
     {
         var r = room;
         if (r == null) return null;
-        var o = new NetObj { prefab = prefab, pos = position, rot = rotation, owner = Player.ID, creator = Player.ID, sender = Player.ID };
+        var o = new NetObj { prefab = prefab, pos = position, rot = rotation, owner = Player.ID, sender = Player.ID };
         if (WithMe) return PhotonNetwork.Spawn(o, n => PhotonCloud.Alloc(r, Player.ID, ref sub, n), r);
         var asset = Resources.Load(prefab) as GameObject;
         o.ids = PhotonCloud.Alloc(r, Player.ID, ref sub, asset != null ? asset.GetComponentsInChildren<PhotonView>(true).Length : 1);
@@ -258,8 +256,7 @@ internal class NetObj
     public Vector3 pos;
     public Quaternion rot;
     public int[] ids;
-    public int owner, creator, sender;
-    public object[] data;
+    public int owner, sender;
     public GameObject local;
 
     public string Line() => "Instantiate " + prefab + " (view " + string.Join(", ", ids) + ") owner " + owner + " at " + PhotonCloud.Fmt(pos);

@@ -347,12 +347,12 @@ public static class PhotonNetwork
     }
 
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data = null) =>
-        Create(prefabName, position, rotation, data, false);
+        Create(prefabName, position, rotation, false);
 
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data) =>
-        Create(prefabName, position, rotation, data, true);
+        Create(prefabName, position, rotation, true);
 
-    static GameObject Create(string prefab, Vector3 pos, Quaternion rot, object[] data, bool scene)
+    static GameObject Create(string prefab, Vector3 pos, Quaternion rot, bool scene)
     {
         var r = room;
         if (r == null)
@@ -366,7 +366,7 @@ public static class PhotonNetwork
             return null;
         }
         int actor = scene ? 0 : player.ID;
-        var o = new NetObj { prefab = prefab, pos = pos, rot = rot, data = data, owner = actor, creator = actor, sender = player.ID };
+        var o = new NetObj { prefab = prefab, pos = pos, rot = rot, owner = actor, sender = player.ID };
         return Spawn(o, n => scene ? PhotonCloud.Alloc(r, 0, ref r.sceneSub, n) : PhotonCloud.Alloc(r, actor, ref viewSub, n), r);
     }
 
@@ -390,7 +390,6 @@ public static class PhotonNetwork
             for (int i = 0; i < vs.Length && i < o.ids.Length; i++)
             {
                 vs[i].ownerId = o.owner;
-                vs[i].instantiationData = o.data;
                 vs[i].rec = o;
                 vs[i].viewID = o.ids[i];
             }

@@ -16,8 +16,6 @@ namespace Photon
                 return v != null ? v : GetComponentInParent<PhotonView>();
             }
         }
-
-        public PhotonView networkView => photonView;
     }
 
     // PUN's callbacks, called by name on every MonoBehaviour (these defaults do nothing).
@@ -41,7 +39,6 @@ namespace Photon
 public class PhotonView : Photon.MonoBehaviour
 {
     public int ownerId;
-    public object[] instantiationData;
     [SerializeField] int viewIdField;
     List<Component> observed;
     internal NetObj rec;

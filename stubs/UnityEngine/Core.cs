@@ -11,7 +11,6 @@ public class Object
     [NonSerialized] internal int id = Engine.NextId();
     [NonSerialized] string m_Name = "";
     public virtual string name { get => m_Name; set => m_Name = value; }
-    public int GetInstanceID() => id;
     internal static bool Alive(Object o) => (object)o != null && !o.destroyed;
     public static implicit operator bool(Object o) => Alive(o);
     public static bool operator ==(Object a, Object b)
@@ -25,12 +24,10 @@ public class Object
     public override string ToString() => $"{name} ({GetType().FullName})";
     internal virtual Object Copy() { var c = (Object)MemberwiseClone(); c.id = Engine.NextId(); return c; }
 
-    public static Object Instantiate(Object original) => Engine.Instantiate(original, null, false, null, null);
-    public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Instantiate(original, null, false, position, rotation);
-    public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace = false) => Engine.Instantiate(original, parent, instantiateInWorldSpace, null, null);
+    public static Object Instantiate(Object original) => Engine.Instantiate(original, null, null);
+    public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Instantiate(original, position, rotation);
     public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-    public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
     public static void Destroy(Object obj, float t = 0) => Engine.QueueDestroy(obj, t);
     public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
     public static void DontDestroyOnLoad(Object target)
@@ -161,9 +158,6 @@ public sealed class GameObject : Object
     }
 
     public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Engine.Message(this, false, methodName, value, options);
-    public void SendMessage(string methodName, SendMessageOptions options) => Engine.Message(this, false, methodName, null, options);
-    public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Engine.Message(this, true, methodName, parameter, options);
-    public void BroadcastMessage(string methodName, SendMessageOptions options) => Engine.Message(this, true, methodName, null, options);
 
     public static GameObject Find(string name)
     {
@@ -184,7 +178,6 @@ public sealed class GameObject : Object
         return null;
     }
     public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.FindAll(g => g.m_Tag == tag && g.activeInHierarchy).ToArray();
-    public static GameObject FindWithTag(string tag) => Engine.objects.Find(g => g.m_Tag == tag && g.activeInHierarchy);
 }
 
 public class Component : Object
@@ -201,10 +194,7 @@ public class Component : Object
     public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-    public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
-    public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
-    public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, parameter, options);
-    public void BroadcastMessage(string methodName, SendMessageOptions options) => go.BroadcastMessage(methodName, options);
+    public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Engine.Message(go, true, methodName, parameter, options);
 }
 
 public class Behaviour : Component
@@ -222,10 +212,6 @@ public class MonoBehaviour : Behaviour
 {
     [NonSerialized] internal bool awoken, onEnabled, started, startQueued, wakeQueued;
     public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-    public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-    public void StopCoroutine(IEnumerator routine) => Engine.coroutines.ForEach(c => { if (c.owner == this && c.root == routine) c.done = true; });
-    public void StopAllCoroutines() => Engine.StopCoroutines(this);
-    public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Time.time + time));
     public static void print(object message) => Debug.Log(message);
 }
 
@@ -259,7 +245,6 @@ public class Transform : Component, IEnumerable
 
     public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
     public Vector3 InverseTransformPoint(Vector3 p) => Div(Quaternion.Inverse(rotation) * (p - position), lossyScale);
-    public Vector3 TransformDirection(Vector3 d) => rotation * d;
     static Vector3 Div(Vector3 a, Vector3 s) => new Vector3(s.x == 0 ? a.x : a.x / s.x, s.y == 0 ? a.y : a.y / s.y, s.z == 0 ? a.z : a.z / s.z);
 
     public Transform parent { get => m_Parent; set => SetParent(value, true); }
@@ -267,8 +252,7 @@ public class Transform : Component, IEnumerable
     public void SetParent(Transform p, bool worldPositionStays)
     {
         if (p == m_Parent) return;
-        for (var t = p; t != null; t = t.m_Parent)
-            if (t == this) { Debug.LogError("Cannot parent a transform under itself or its children"); return; }
+        if (p != null && p.IsChildOf(this)) { Debug.LogError("Cannot parent a transform under itself or its children"); return; }
         Vector3 wp = position, ws = lossyScale;
         Quaternion wr = rotation;
         bool was = go.activeInHierarchy;
@@ -286,7 +270,6 @@ public class Transform : Component, IEnumerable
 
     public Transform root { get { var t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
     public int childCount => children.Count;
-    public Transform GetChild(int index) => children[index];
     public Transform Find(string path)
     {
         var t = this;
@@ -313,18 +296,11 @@ public class Transform : Component, IEnumerable
 
     public void LookAt(Transform target) => LookAt(target.position);
     public void LookAt(Vector3 worldPosition) { var d = worldPosition - position; if (d != Vector3.zero) rotation = Quaternion.LookRotation(d); }
-    public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-    {
-        var q = Quaternion.Euler(eulers);
-        if (relativeTo == Space.Self) localRotation = lr * q; else rotation = q * rotation;
-    }
-    public void Translate(Vector3 t, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(t) : t;
 }
 
 public sealed class RectTransform : Transform
 {
     public Vector2 sizeDelta = new Vector2(100, 100);
-    public Vector2 anchoredPosition { get => lp; set => lp = new Vector3(value.x, value.y, lp.z); }
 }
 
 public class YieldInstruction { }
@@ -333,7 +309,6 @@ public sealed class WaitForEndOfFrame : YieldInstruction { }
 public sealed class Coroutine : YieldInstruction
 {
     internal MonoBehaviour owner;
-    internal IEnumerator root;
     internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
     internal bool done;
     internal int kind, frame; // kind: 0 next frame, 1 seconds, 2 end of frame, 3 other coroutine
@@ -342,16 +317,11 @@ public sealed class Coroutine : YieldInstruction
 }
 
 public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-public enum Space { World = 0, Self = 1 }
 
 // Inspector attributes carry nothing at run time except SerializeField (read by Instantiate) and RequireComponent.
 public sealed class SerializeField : Attribute { }
 public sealed class HideInInspector : Attribute { }
 public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
-public sealed class ExecuteInEditMode : Attribute { }
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 public sealed class RequireComponent : Attribute
 {
@@ -364,14 +334,13 @@ public sealed class RequireComponent : Attribute
 public static class Debug
 {
     static string Text(object m) => m?.ToString() ?? "Null";
-    public static void Log(object message) => Engine.Log(Text(message));
+    public static void Log(object message) => Engine.Console.Add(Text(message));
     public static void Log(object message, Object context) => Log(message);
-    public static void LogWarning(object message) => Engine.Log("[Warning] " + Text(message));
+    public static void LogWarning(object message) => Engine.Console.Add("[Warning] " + Text(message));
     public static void LogWarning(object message, Object context) => LogWarning(message);
-    public static void LogError(object message) => Engine.Log("[Error] " + Text(message));
+    public static void LogError(object message) => Engine.Console.Add("[Error] " + Text(message));
     public static void LogError(object message, Object context) => LogError(message);
     public static void LogException(Exception e) => LogError(e);
     // Nothing is drawn headless.
     public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
-    public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
 }

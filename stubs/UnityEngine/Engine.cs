@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -16,12 +15,10 @@ public static class Engine
     internal static readonly List<GameObject> objects = new List<GameObject>();
     internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
     internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-    internal static readonly List<(MonoBehaviour mb, string method, float at)> invokes = new List<(MonoBehaviour, string, float)>();
     static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>(), wakeQueue = new List<MonoBehaviour>();
     static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
     static readonly List<GameObject> prefabs = new List<GameObject>();
     static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-    static readonly List<string> sceneOrder = new List<string>();
     static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
     static readonly Dictionary<(Type, string), MethodInfo[]> methodCache = new Dictionary<(Type, string), MethodInfo[]>();
     static readonly string[] defaultLayers = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
@@ -33,11 +30,11 @@ public static class Engine
     public static int Frame { get; private set; }
     public static string ActiveScene { get; private set; } = "";
     public static bool SceneLoadPending => pendingScene != null;
-    public static readonly List<string> Console = new List<string>(), AudioLog = new List<string>(), GuiLabels = new List<string>();
+    public static readonly List<string> Console = new List<string>(), AudioLog = new List<string>();
     public static readonly string[] LayerNames = new string[32];
     public static bool QuitRequested;
-    public static event Action Resetting, BeforeUpdate, AfterLateUpdate, Quitting;
-    public static event Action<string> SceneLoaded, Logged;
+    public static event Action Resetting, BeforeUpdate, AfterLateUpdate;
+    public static event Action<string> SceneLoaded;
 
     static Engine() { Array.Copy(defaultLayers, LayerNames, defaultLayers.Length); }
 
@@ -46,29 +43,25 @@ public static class Engine
         get
         {
             var d = dataDir ?? Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-            if (string.IsNullOrEmpty(d)) d = Path.Combine(".", ".gamedata");
-            Directory.CreateDirectory(d);
-            return d;
+            return string.IsNullOrEmpty(d) ? Path.Combine(".", ".gamedata") : d;
         }
         set => dataDir = value;
     }
 
     internal static int NextId() => ++lastId;
-    internal static void Log(string line) { Console.Add(line); Logged?.Invoke(line); }
 
     public static void Reset()
     {
         foreach (var go in objects.ToArray()) Kill(go);
         foreach (var p in prefabs) foreach (var go in Subtree(p)) Kill(go);
         foreach (var r in resources.Values) r.destroyed = true;
-        objects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); startQueue.Clear(); wakeQueue.Clear();
-        destroyQueue.Clear(); prefabs.Clear(); scenes.Clear(); sceneOrder.Clear(); resources.Clear();
-        Console.Clear(); AudioLog.Clear(); GuiLabels.Clear();
+        objects.Clear(); behaviours.Clear(); coroutines.Clear(); startQueue.Clear(); wakeQueue.Clear();
+        destroyQueue.Clear(); prefabs.Clear(); scenes.Clear(); resources.Clear();
+        Console.Clear(); AudioLog.Clear();
         hold = 0; pendingScene = null; ActiveScene = ""; Frame = 0; fixedAcc = 0; QuitRequested = false; endOfFrame = false;
         Array.Clear(LayerNames, 0, 32);
         Array.Copy(defaultLayers, LayerNames, defaultLayers.Length);
         Time.Reset(); Input.Reset(); GUI.Reset(); PlayerPrefs.Reset(); Physics.Reset(); Shader.cache.Clear(); Animator.pending.Clear();
-        EventSystems.EventSystem.selected = null;
         EventSystems.EventSystem.current = null;
         EventSystems.Pointer.Clear();
         Resetting?.Invoke();
@@ -77,11 +70,6 @@ public static class Engine
     static void Kill(GameObject go) { go.destroyed = true; foreach (var c in go.comps) c.destroyed = true; }
 
     // ---------- frame loop ----------
-    public static void Run(float seconds, float dt = 1 / 30f)
-    {
-        for (int i = 0, n = Math.Max(1, (int)Math.Ceiling(seconds / dt - 1e-4)); i < n; i++) Step(dt);
-    }
-
     public static void Step(float dt)
     {
         Frame++;
@@ -99,14 +87,8 @@ public static class Engine
         BeforeUpdate?.Invoke();
         Broadcast("Update");
         RunCoroutines(false);
-        foreach (var inv in invokes.FindAll(i => i.at <= Time.time + 1e-5f))
-        {
-            invokes.Remove(inv);
-            if (Object.Alive(inv.mb) && inv.mb.gameObject.activeInHierarchy) Call(inv.mb, inv.method);
-        }
         Broadcast("LateUpdate");
         AfterLateUpdate?.Invoke();
-        GuiLabels.Clear();
         GUI.inGUI = true;
         Broadcast("OnGUI");
         GUI.inGUI = false;
@@ -289,9 +271,6 @@ public static class Engine
         return null;
     }
 
-    /// <summary>Calls a method by name (most-derived declaration, private allowed); false if there is none.</summary>
-    public static bool Invoke(Component c, string method, params object[] args) => Call(c, method, args ?? new object[0]);
-
     internal static bool Call(object target, string method, params object[] args)
     {
         var m = Find(target.GetType(), method, args);
@@ -336,7 +315,7 @@ public static class Engine
             Debug.LogError($"Coroutine couldn't be started because the the game object '{mb.name}' is inactive!");
             return null;
         }
-        var c = new Coroutine { owner = mb, root = routine };
+        var c = new Coroutine { owner = mb };
         c.stack.Push(routine);
         coroutines.Add(c);
         Advance(c);
@@ -383,13 +362,7 @@ public static class Engine
     }
 
     // ---------- scenes, prefabs, resources ----------
-    public static void RegisterScene(string name, Action build)
-    {
-        if (!scenes.ContainsKey(name)) sceneOrder.Add(name);
-        scenes[name] = build;
-    }
-    internal static int SceneIndex(string name) => sceneOrder.IndexOf(name);
-    internal static string SceneName(int index) => index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null;
+    public static void RegisterScene(string name, Action build) => scenes[name] = build;
 
     internal static void RequestScene(string name)
     {
@@ -426,11 +399,10 @@ public static class Engine
     {
         SendToAll("OnApplicationQuit");
         QuitRequested = true;
-        Quitting?.Invoke();
     }
 
     // ---------- Instantiate: deep clone with reference remapping ----------
-    internal static Object Instantiate(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+    internal static Object Instantiate(Object original, Vector3? pos, Quaternion? rot)
     {
         if (!Object.Alive(original)) throw new ArgumentException("The Object you want to instantiate is null.");
         var srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -462,7 +434,6 @@ public static class Engine
         foreach (var kv in new List<KeyValuePair<object, object>>(map))
             if (kv.Key is Component) CopyFields(kv.Key, kv.Value, map);
         root.name = srcGo.name + "(Clone)";
-        if (parent != null) root.tr.SetParent(parent, worldStays);
         if (pos.HasValue) { root.tr.position = pos.Value; root.tr.rotation = rot.Value; }
         foreach (var g in made)
             foreach (var c in g.comps.ToArray())
@@ -531,13 +502,10 @@ public static class Time
 {
     static float dt, t, fixedT;
     internal static bool inFixed;
-    static readonly Stopwatch clock = Stopwatch.StartNew();
     public static float fixedDeltaTime { get; set; } = 0.02f;
     public static float deltaTime => inFixed ? fixedDeltaTime : dt;
     public static float time => inFixed ? fixedT : t;
-    public static float unscaledDeltaTime => dt;
     public static int frameCount => Engine.Frame;
-    public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
     internal static void Advance(float d) { dt = d; t += d; }
     internal static void BeginFixed() { fixedT += fixedDeltaTime; inFixed = true; }
     internal static void Reset() { dt = t = fixedT = 0; inFixed = false; fixedDeltaTime = 0.02f; }
@@ -545,22 +513,16 @@ public static class Time
 
 public static class Input
 {
-    static HashSet<string> pending = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
-    /// <summary>Host side: the key is down during the next frame, held that frame, up the frame after.</summary>
+    static HashSet<string> pending = new HashSet<string>(), down = new HashSet<string>();
+    /// <summary>Host side: the key is down during the next frame.</summary>
     public static void PressKey(string key) => pending.Add(Norm(key));
-    internal static void NextFrame() { up = down; down = pending; pending = new HashSet<string>(); }
-    internal static void Reset() { pending.Clear(); down.Clear(); up.Clear(); }
+    internal static void NextFrame() { down = pending; pending = new HashSet<string>(); }
+    internal static void Reset() { pending.Clear(); down.Clear(); }
     static string Norm(string k) => k.Trim().ToLowerInvariant();
     // KeyCode.T -> "t", Alpha1 -> "1", UpArrow -> "up", Space -> "space" (Unity's key names)
     static string Name(KeyCode k) { var s = k.ToString(); return Norm(s.StartsWith("Alpha") ? s.Substring(5) : s.EndsWith("Arrow") ? s.Substring(0, s.Length - 5) : s); }
     public static bool GetKeyDown(string name) => down.Contains(Norm(name));
-    public static bool GetKey(string name) => down.Contains(Norm(name));
-    public static bool GetKeyUp(string name) => up.Contains(Norm(name));
     public static bool GetKeyDown(KeyCode key) => GetKeyDown(Name(key));
-    public static bool GetKey(KeyCode key) => GetKey(Name(key));
-    public static bool GetKeyUp(KeyCode key) => GetKeyUp(Name(key));
-    public static float GetAxis(string axisName) => 0;
-    public static Vector3 mousePosition => Vector3.zero;
 }
 
 public static class GUI
@@ -570,13 +532,7 @@ public static class GUI
     /// <summary>Host side: the next GUI.Button drawn with this label during OnGUI returns true once.</summary>
     public static void QueueClick(string label) => clicks.Add(label);
     internal static void Reset() => clicks.Clear();
-    public static bool Button(Rect position, string text)
-    {
-        if (!inGUI) return false;
-        Engine.GuiLabels.Add(text);
-        return clicks.Remove(text);
-    }
-    public static void Label(Rect position, string text) { if (inGUI) Engine.GuiLabels.Add(text); }
+    public static bool Button(Rect position, string text) => inGUI && clicks.Remove(text);
 }
 
 public static class PlayerPrefs
@@ -615,9 +571,6 @@ public static class PlayerPrefs
     public static int GetInt(string key, int defaultValue = 0) => S.ints.TryGetValue(key, out var v) ? v : defaultValue;
     public static float GetFloat(string key, float defaultValue = 0) => S.floats.TryGetValue(key, out var v) ? v : defaultValue;
     public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
-    public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
-    public static void DeleteKey(string key) { Drop(key); Save(); }
-    public static void DeleteAll() { store = new Store(); loadedFrom = FilePath; Save(); }
 }
 
 public static class SystemInfo
@@ -629,22 +582,18 @@ public static class SystemInfo
             var p = Path.Combine(Engine.DataDir, "device-id");
             if (File.Exists(p)) { var s = File.ReadAllText(p).Trim(); if (s.Length > 0) return s; }
             var id = Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(Engine.DataDir);
             File.WriteAllText(p, id);
             return id;
         }
     }
 }
 
-public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 public enum SystemLanguage { Chinese = 6, English = 10, Japanese = 22, Korean = 23, Unknown = 42 }
 
 public static class Application
 {
     public static void Quit() => Engine.Quit();
-    public static bool isPlaying => true;
-    public static string persistentDataPath => Engine.DataDir;
-    public static RuntimePlatform platform =>
-        OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 }
 
 public static class Resources

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems: pointer event data, handler interfaces, selection, and the host-side Pointer that dispatches like Unity's input module.
+// Stand-in for UnityEngine.EventSystems: pointer event data, handler interfaces, the current EventSystem, and the host-side Pointer that dispatches like Unity's input module.
 using System;
 
 namespace UnityEngine.EventSystems;
@@ -13,9 +13,6 @@ public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(Poin
 public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
-public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
-public interface IUpdateSelectedHandler : IEventSystemHandler { void OnUpdateSelected(BaseEventData eventData); }
 
 public class UIBehaviour : MonoBehaviour
 {
@@ -25,7 +22,6 @@ public class UIBehaviour : MonoBehaviour
 public class BaseEventData
 {
     public BaseEventData(EventSystem eventSystem) { }
-    public GameObject selectedObject => EventSystem.selected;
 }
 
 public class PointerEventData : BaseEventData
@@ -40,25 +36,11 @@ public class PointerEventData : BaseEventData
     public bool dragging, eligibleForClick;
 }
 
-/// <summary>Keeps the selected object and sends it OnUpdateSelected every frame.</summary>
 public class EventSystem : UIBehaviour
 {
-    internal static GameObject selected;
     public static EventSystem current { get; set; }
-    public GameObject currentSelectedGameObject => selected;
-    public void SetSelectedGameObject(GameObject selected) => Select(selected);
     void OnEnable() { if (current == null) current = this; }
     void OnDisable() { if (current == this) current = null; }
-    void Update() { if (Alive(selected) && selected.activeInHierarchy) Pointer.Run<IUpdateSelectedHandler>(selected, h => h.OnUpdateSelected(new BaseEventData(this))); }
-
-    internal static void Select(GameObject go)
-    {
-        if (selected == go) return;
-        var old = selected;
-        selected = go;
-        if (Alive(old)) Pointer.Run<IDeselectHandler>(old, h => h.OnDeselect(new BaseEventData(current)));
-        if (Alive(go)) Pointer.Run<ISelectHandler>(go, h => h.OnSelect(new BaseEventData(current)));
-    }
 }
 
 /// <summary>
@@ -71,7 +53,7 @@ public static class Pointer
     static PointerEventData pressed;
     internal static void Clear() => pressed = null;
 
-    internal static bool Run<T>(GameObject go, Action<T> f) where T : class, IEventSystemHandler
+    static bool Run<T>(GameObject go, Action<T> f) where T : class, IEventSystemHandler
     {
         bool any = false;
         foreach (var c in go.comps.ToArray())

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine;
 
-public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
 [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
@@ -14,7 +13,6 @@ public struct LayerMask
     public static implicit operator int(LayerMask m) => m.value;
     public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     public static int NameToLayer(string layerName) => Array.IndexOf(Engine.LayerNames, layerName);
-    public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? Engine.LayerNames[layer] ?? "" : "";
     public static int GetMask(params string[] layerNames)
     {
         int m = 0;
@@ -29,7 +27,6 @@ public struct RaycastHit
     public float distance;
     public Collider collider;
     public Transform transform => collider?.transform;
-    public Rigidbody rigidbody => collider?.attachedRigidbody;
 }
 
 public class Collision
@@ -37,7 +34,6 @@ public class Collision
     public Collider collider;
     public GameObject gameObject => collider?.gameObject;
     public Transform transform => collider?.transform;
-    public Rigidbody rigidbody => collider?.attachedRigidbody;
 }
 
 public class ControllerColliderHit
@@ -53,10 +49,7 @@ public class Collider : Component
 {
     public bool enabled = true, isTrigger;
     public Bounds bounds => GetBounds();
-    public Rigidbody attachedRigidbody
-    {
-        get { for (var t = transform; t != null; t = t.m_Parent) { var r = t.gameObject.GetComponent<Rigidbody>(); if (r != null) return r; } return null; }
-    }
+    public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
     internal virtual Bounds GetBounds() => new Bounds(transform.position, Vector3.zero);
     internal virtual bool Sphere(out Vector3 c, out float r) { c = default; r = 0; return false; }
     internal static Vector3 Abs(Vector3 v) => new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z));
@@ -83,20 +76,11 @@ public class SphereCollider : Collider
     internal override Bounds GetBounds() { Sphere(out var c, out var r); return new Bounds(c, Vector3.one * (2 * r)); }
 }
 
-public class CapsuleCollider : Collider
-{
-    public Vector3 center = Vector3.zero;
-    public float radius = 0.5f, height = 2;
-    internal override Bounds GetBounds() => Box(center, new Vector3(2 * radius, Math.Max(height, 2 * radius), 2 * radius));
-}
-
 public class CharacterController : Collider
 {
     public Vector3 center = Vector3.zero;
     public float radius = 0.5f, height = 2;
     public bool isGrounded { get; private set; }
-    public Vector3 velocity { get; private set; }
-    public CollisionFlags collisionFlags { get; private set; }
     internal override Bounds GetBounds() => Box(center, new Vector3(2 * radius, Math.Max(height, 2 * radius), 2 * radius));
 
     /// <summary>Moves against the non-trigger colliders outside this object's hierarchy; sends OnControllerColliderHit.</summary>
@@ -106,8 +90,7 @@ public class CharacterController : Collider
         var obstacles = Physics.Live().FindAll(c => !c.isTrigger && !c.transform.IsChildOf(transform));
         var hits = new List<(Collider c, int axis, float sign)>();
         var b = bounds;
-        var delta = Physics.Sweep(ref b, motion, obstacles, hits);
-        transform.position += delta;
+        transform.position += Physics.Sweep(ref b, motion, obstacles, hits);
         var flags = CollisionFlags.None;
         foreach (var h in hits) flags |= h.axis != 1 ? CollisionFlags.Sides : h.sign > 0 ? CollisionFlags.Above : CollisionFlags.Below;
         if ((flags & CollisionFlags.Below) == 0 && motion.y <= 0)
@@ -116,9 +99,7 @@ public class CharacterController : Collider
             var ground = obstacles.Find(o => Physics.Perp(b, o.bounds, 1) && b.min.y - o.bounds.max.y is float g && g >= -1e-3f && g <= 0.02f);
             if (ground != null) { flags |= CollisionFlags.Below; hits.Add((ground, 1, -1)); }
         }
-        collisionFlags = flags;
         isGrounded = (flags & CollisionFlags.Below) != 0;
-        velocity = Time.deltaTime > 0 ? delta / Time.deltaTime : Vector3.zero;
         var seen = new HashSet<Collider>();
         foreach (var h in hits)
             if (seen.Add(h.c))
@@ -135,20 +116,7 @@ public class Rigidbody : Component
 {
     public Vector3 velocity;
     public bool isKinematic, useGravity = true;
-    public float mass = 1;
     [NonSerialized] internal HashSet<Collider> contacts = new HashSet<Collider>();
-
-    public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-    {
-        if (isKinematic) return;
-        switch (mode)
-        {
-            case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
-            case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-            case ForceMode.Impulse: velocity += force / mass; break;
-            default: velocity += force; break;
-        }
-    }
 }
 
 public static class Physics
@@ -189,7 +157,7 @@ public static class Physics
         float best = maxDistance;
         foreach (var c in Live(layerMask))
         {
-            if ((layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && !trig) continue;
+            if (c.isTrigger && !trig) continue;
             if (RayHit(c, origin, d, out float t, out Vector3 n) && t <= best)
             {
                 best = t;
@@ -239,7 +207,7 @@ public static class Physics
     public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
     {
         bool trig = HitsTriggers(queryTriggerInteraction);
-        return Live().FindAll(c => (layerMask & (1 << c.gameObject.layer)) != 0 && (trig || !c.isTrigger)
+        return Live(layerMask).FindAll(c => (trig || !c.isTrigger)
             && (c.Sphere(out var cc, out var r) ? Vector3.Distance(cc, position) <= r + radius : (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius)).ToArray();
     }
 

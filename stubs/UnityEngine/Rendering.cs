@@ -44,7 +44,6 @@ public class Material : Object
     }
     internal override Object Copy() => new Material(this);
     public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-    public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
     public void SetColor(string name, Color value) => colors[name] = value;
     public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : Color.white;
     public void SetTexture(string name, Texture value) => textures[name] = value;
@@ -117,12 +116,10 @@ public class LineRenderer : Renderer
     Vector3[] points = { Vector3.zero, Vector3.forward };
     public int positionCount { get => points.Length; set => Array.Resize(ref points, Math.Max(0, value)); }
     public void SetPosition(int index, Vector3 position) => points[index] = position;
-    public Vector3 GetPosition(int index) => points[index];
 }
 
 public class Camera : Behaviour
 {
-    public float fieldOfView = 60;
     /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
     public static Camera main
     {
@@ -135,8 +132,6 @@ public class Camera : Behaviour
     }
 }
 
-public class Light : Behaviour { public Color color = Color.white; public float intensity = 1; }
-
 public class AudioClip : Object
 {
     public AudioClip(string name, float length) { this.name = name; this.length = length; }
@@ -146,30 +141,15 @@ public class AudioClip : Object
 
 public class AudioSource : Behaviour
 {
-    [NonSerialized] float playedAt = float.NegativeInfinity;
     public AudioClip clip;
-    public float volume = 1;
-    public bool loop;
-    public bool isPlaying => clip != null && playedAt > float.NegativeInfinity && (loop || Time.time < playedAt + clip.length);
-    void Log(AudioClip c) => Engine.AudioLog.Add(gameObject.name + ":" + c.name);
-    public void Play()
-    {
-        if (clip == null || !isActiveAndEnabled) return;
-        playedAt = Time.time;
-        Log(clip);
-    }
-    public void PlayOneShot(AudioClip c, float volumeScale = 1) { if (c != null && isActiveAndEnabled) Log(c); }
-    public void Stop() => playedAt = float.NegativeInfinity;
+    public void PlayOneShot(AudioClip c) { if (c != null && isActiveAndEnabled) Engine.AudioLog.Add(gameObject.name + ":" + c.name); }
 }
 
 public class AudioListener : Behaviour { }
 
 public class ParticleSystem : Component
 {
-    public bool isPlaying { get; private set; }
-    public void Play(bool withChildren = true) => Set(withChildren, true);
-    public void Stop(bool withChildren = true) => Set(withChildren, false);
-    void Set(bool children, bool on) { foreach (var p in children ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this }) p.isPlaying = on; }
+    public void Play() { } // nothing is drawn headless
 }
 
 public struct AnimatorStateInfo
@@ -191,7 +171,6 @@ public class Animator : Behaviour
     [NonSerialized] Dictionary<string, object> values;
     [NonSerialized] HashSet<string> fired;
     List<(int layer, string state, Func<Animator, bool> when)> rules = new List<(int, string, Func<Animator, bool>)>();
-    public float speed = 1;
     Dictionary<string, object> V => values ??= new Dictionary<string, object>();
 
     /// <summary>Host side: the current state of `layer` is the first rule whose condition holds when asked.</summary>
@@ -217,7 +196,6 @@ public class Animator : Behaviour
         (fired ??= new HashSet<string>()).Add(name);
         pending.Add(this);
     }
-    public void ResetTrigger(string name) { V[name] = false; fired?.Remove(name); }
     internal static void EndFrame()
     {
         foreach (var a in pending)
@@ -226,10 +204,8 @@ public class Animator : Behaviour
     }
 }
 
-public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-
 [RequireComponent(typeof(RectTransform))]
-public sealed class Canvas : Behaviour { public RenderMode renderMode; }
+public sealed class Canvas : Behaviour { }
 
 public sealed class CanvasGroup : Behaviour
 {

@@ -5,13 +5,11 @@ namespace UnityEngine.SceneManagement;
 public struct Scene
 {
     public string name { get; internal set; }
-    public int buildIndex => Engine.SceneIndex(name);
 }
 
 public static class SceneManager
 {
     /// <summary>Applied at the end of the current frame.</summary>
     public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName);
-    public static void LoadScene(int sceneBuildIndex) => Engine.RequestScene(Engine.SceneName(sceneBuildIndex) ?? "#" + sceneBuildIndex);
     public static Scene GetActiveScene() => new Scene { name = Engine.ActiveScene };
 }

@@ -10,14 +10,12 @@ namespace UnityEngine.UI;
 public class Graphic : UIBehaviour
 {
     public Color color = Color.white;
-    public bool raycastTarget = true;
     public RectTransform rectTransform => transform as RectTransform;
 }
 
 public class Text : Graphic
 {
     public string text = "";
-    public int fontSize = 14;
 }
 
 public class Image : Graphic
@@ -27,8 +25,6 @@ public class Image : Graphic
     public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
     public void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = sprite.rect.size; }
 }
-
-public class RawImage : Graphic { public Texture texture; }
 
 [RequireComponent(typeof(RectTransform))]
 public class Selectable : UIBehaviour, IPointerDownHandler
@@ -41,10 +37,8 @@ public class Selectable : UIBehaviour, IPointerDownHandler
             if (t.GetComponent<CanvasGroup>() is CanvasGroup g && g.enabled && !g.interactable) return false;
         return interactable;
     }
-    public virtual void OnPointerDown(PointerEventData eventData)
-    {
-        if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) EventSystem.Select(gameObject);
-    }
+    // A press stops here instead of bubbling up, as in Unity (selection isn't modelled).
+    public virtual void OnPointerDown(PointerEventData eventData) { }
 }
 
 public class Button : Selectable, IPointerClickHandler
@@ -97,7 +91,6 @@ public class Dropdown : Selectable
         }
     }
     public void RefreshShownValue() { if (captionText != null) captionText.text = val < options.Count ? options[val].text : ""; }
-    public void AddOptions(List<string> texts) { foreach (var t in texts) options.Add(new OptionData(t)); RefreshShownValue(); }
 }
 
 public class InputField : Selectable
@@ -127,7 +120,6 @@ public class Slider : Selectable
     public class SliderEvent : UnityEvent<float> { }
     float val;
     public float minValue, maxValue = 1;
-    public bool wholeNumbers;
     public SliderEvent onValueChanged = new SliderEvent();
     public float value
     {
@@ -135,7 +127,6 @@ public class Slider : Selectable
         set
         {
             float v = Mathf.Clamp(value, minValue, maxValue);
-            if (wholeNumbers) v = Mathf.Round(v);
             if (v == val) return;
             val = v;
             onValueChanged.Invoke(v);
