@@ -253,12 +253,16 @@ public static class PhotonNetwork
 
     static PhotonPlayer Slot(string roomName) => PhotonCloud.Find(roomName)?.players.FirstOrDefault(p => p.IsLocal && p.IsInactive);
 
-    public static bool ReJoinRoom(string roomName) => RoomOp(() =>
+    public static bool ReJoinRoom(string roomName) => RoomOp(() => Rejoin(roomName));
+
+    // Back into this client's inactive actor of the room, or the join fails.
+    static bool Rejoin(string roomName)
     {
         var slot = Slot(roomName);
         if (slot != null) Enter(slot.room, slot, false);
         else Failed("OnPhotonJoinRoomFailed", 32748, "Rejoin failed: no inactive actor of this client in " + roomName);
-    });
+        return slot != null;
+    }
 
     // Reconnects and rejoins the room this client lost its connection in.
     public static bool ReconnectAndRejoin()
@@ -269,15 +273,11 @@ public static class PhotonNetwork
         Answer(() =>
         {
             connectionState = ConnectionState.Connected;
-            var slot = Slot(name);
-            if (slot != null)
+            if (!Rejoin(name))
             {
-                Enter(slot.room, slot, false);
-                return;
+                lastRoom = null;
+                ToLobby();
             }
-            lastRoom = null;
-            Failed("OnPhotonJoinRoomFailed", 32748, "Rejoin failed: no inactive actor of this client in " + name);
-            ToLobby();
         });
         return true;
     }
