@@ -698,6 +698,7 @@ public class LivePlayerManager : Photon.PunBehaviour, IPunObservable
             if (dropWeapon == currWeapon)
             {
                 currWeapon = baseWeapon;
+                ChangeDefaultSpeed(currWeapon);
                 SetPlayerView();
                 _liveAnimation.PlayChangeWeapon(currWeapon.animatorWeaponType);
             }

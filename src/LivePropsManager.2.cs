@@ -398,6 +398,10 @@ public class LivePropsManager : Photon.PunBehaviour
             case "0009":
                 GameObject objCrow = PhotonNetwork.Instantiate(pp.ShowItemPath, transform.position, transform.rotation, 0);
                 break;
+            case "0006":
+                GameObject objDummy = PhotonNetwork.Instantiate(pp.ShowItemPath, transform.position, transform.rotation, 0);
+                objDummy.GetComponent<LiveDummy>().SetBodySkin();
+                break;
             case "0007":
                 if (_LivePlayerManager.GetCurrWeapon().equipmentType != EquipmentType.Throwing)
                 {

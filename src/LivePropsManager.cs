@@ -72,7 +72,7 @@ public class LivePropValue
                 "Net_Pickup/PropsDef1", string.Empty);
 
         PropProperties propProperties39 = new PropProperties("0006", "假人", "在原地放置一个假人，来吸引火力。", 10, PropType.consumption,
-            3f, false, 0.0f, "Sprite/fang", "Net_Pickup/PropsBody", "Net_Other/BuildLouTi");
+            3f, false, 0.0f, "Sprite/fang", "Net_Pickup/PropsBody", "Net_Other/LiveDummy");
         PropProperties propProperties40 = new PropProperties("0007", "手榴弹", "手榴弹,对范围内造成大量伤害。", 10, PropType.consumption, 0.1f, true,
             0.0f, "Sprite/shoulei", "Net_Pickup/PropsGrenade", "Net_Weapon/SA_Wep_Grenade");
         PropProperties propProperties41 =

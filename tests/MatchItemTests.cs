@@ -210,11 +210,14 @@ public class MatchItemTests : HostTest
     public void DroppingWeaponsArmourAndWhileUsing()
     {
         Enter();
-        Give("1005");
-        Give("1005");
+        Give("1003");
+        Give("1003");
         Do("click " + W + "1", "click Canvas/PackgeBtn", "toggle " + P + "6)", "click Canvas/Packge/Drop");
-        Assert.Equal(2, Object.FindObjectsOfType<LivePickupItem>().Count(p => p.propId == "1005"));
+        Assert.Equal(2, Object.FindObjectsOfType<LivePickupItem>().Count(p => p.propId == "1003"));
         Assert.Equal("1000", me.GetCurrWeapon().weaponId);
+        float z = me.transform.position.z;
+        Do("move 0 1 1"); // the fist's speed again, not the rifle's 0.85
+        Assert.Equal(4, me.transform.position.z - z, 1);
         Assert.Equal(new[] { "", "" }, new[] { Find(W + "1").GetComponent<LivePropIconView>().propId, Find(P + "6)").GetComponent<LivePropIconView>().propId });
         Give("2010");
         Do("toggle " + P + "9)", "click Canvas/Packge/Drop");

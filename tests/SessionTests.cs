@@ -171,13 +171,24 @@ public class SessionTests : HostTest
         Assert.False(Skinned(Find("#2001/ModelRoot/Model")));
         Do("peer rpc bob 2001 SetPlayerSkinShow s:Default s:Default");
         Assert.True(Skinned(Find("#2001/ModelRoot/Model")));
-        var dummy = PhotonNetwork.Instantiate("Net_Other/LiveDummy", Vector3.zero, Quaternion.identity, 0).GetComponent<LiveDummy>();
+        // The item 假人 (0006): two picked up, each use places a LiveDummy that wears the owner's skin for 15 s.
+        var at = Me.position + new Vector3(2, 0.5f, 0);
+        PhotonNetwork.InstantiateSceneObject("Net_Pickup/PropsBody", at, Quaternion.identity, 0, null);
+        PhotonNetwork.InstantiateSceneObject("Net_Pickup/PropsBody", at, Quaternion.identity, 0, null);
+        WalkTo(at.x, at.z);
+        Click("Canvas/Tool/ListTool/Food");
+        Do("wait 3.1");
+        Assert.Equal("1", Text("Canvas/Tool/ListTool/Food/Count"));
+        Click("Canvas/Tool/ListTool/Food");
+        Do("wait 3.1");
+        var dummies = UnityEngine.Object.FindObjectsOfType<LiveDummy>();
+        Assert.Equal(2, dummies.Length);
+        var dummy = dummies[0];
         int dummyId = dummy.photonView.viewID;
-        dummy.SetBodySkin();
-        Do("wait 1");
         Assert.True(Skinned(dummy.transform.Find("Model").gameObject));
+        Assert.Contains(Bob.Received, l => l.StartsWith("Instantiate Net_Other/LiveDummy (view " + dummyId + ")"));
         Assert.Contains("RPC SetPlayerSkinShow(view " + dummyId + ") [\"Default\", \"Default\"]", Bob.Received);
-        Do("wait 14.5");
+        Do("wait 12");
         Assert.False(dummy.gameObject.activeSelf); // back in LivePool
         Assert.Contains("Destroy view " + dummyId, Bob.Received);
     }
