@@ -61,12 +61,15 @@ public class SessionTests : HostTest
         Assert.Equal("是否退出当前房间？", Text(Box + "/Text"));
         Click(Box + "/NoBtn");
         Assert.True(PhotonNetwork.inRoom);
-        Do("click " + S + "FastJoinBtn", "wait 1");
+        // Fast join matches by itself in "LauncherFast", into carol's open room, with no rejoin offer.
+        Do("peer add carol", "peer room carol", "click " + S + "FastJoinBtn", "wait 1");
         Assert.Equal("LauncherFast", Engine.ActiveScene);
-        Click(Box + "/NoBtn", "Canvas/LauncherView/Btns/MatchingBtn");
-        Do("peer leave bob", "peer join bob", "wait 11");
+        Assert.Equal("carol-room", PhotonNetwork.room?.Name);
+        Assert.Equal("放弃匹配", Text("Canvas/LauncherView/Btns/MatchingBtn/Text"));
+        Assert.False(Active(Box));
+        Do("peer load carol GameSceneBig", "wait 1");
         Click(S + "LeaveBtn", Box + "/YesBtn");
-        Do("wait 1");
+        Do("wait 2");
         Assert.Equal("Launcher", Engine.ActiveScene);
         Assert.True(PhotonNetwork.insideLobby);
         Assert.False(Active(Box));

@@ -76,6 +76,8 @@ public static class PhotonNetwork
     static readonly Dictionary<int, PhotonView> views = new Dictionary<int, PhotonView>();
     static readonly Dictionary<Type, MethodInfo[]> rpcMethods = new Dictionary<Type, MethodInfo[]>();
     static string lastRoom;
+    // Between leaving a room and being back on the master server no room operation is possible.
+    static bool leaving;
     static int session, viewSub;
     static float lastTick;
 
@@ -96,6 +98,7 @@ public static class PhotonNetwork
         room = null;
         insideLobby = false;
         lastRoom = null;
+        leaving = false;
         session++;
         viewSub = 0;
         lastTick = float.NegativeInfinity;
@@ -112,9 +115,9 @@ public static class PhotonNetwork
 
     static bool RoomOp(Action a)
     {
-        if (!connected || room != null)
+        if (!connected || room != null || leaving)
         {
-            Debug.LogError("Operation not possible now: connected=" + connected + ", inRoom=" + inRoom);
+            Debug.LogError("Operation not possible now: connected=" + connected + ", inRoom=" + inRoom + ", leaving=" + leaving);
             return false;
         }
         if (PhotonCloud.Answering) Answer(a);
@@ -149,6 +152,7 @@ public static class PhotonNetwork
 
     static void ToLobby() => Answer(() =>
     {
+        leaving = false;
         if (!autoJoinLobby)
         {
             Engine.SendToAll("OnConnectedToMaster");
@@ -220,6 +224,7 @@ public static class PhotonNetwork
         }
         Quit();
         lastRoom = null;
+        leaving = true;
         Answer(() =>
         {
             Gone();
