@@ -220,7 +220,12 @@ public static class GameScenes
 
         var setting = UI("Setting", canvas).Add<LiveSettingUI>();
         var panel = UI("SettingPanel", setting.transform, false);
-        Btn(setting.transform, "SettingBtn", "设置", setting.SetShowHide);
+        // The labels carry the localization plug-in's text component.
+        Btn(setting.transform, "SettingBtn", "设置", setting.SetShowHide).transform.Find("Text").Add<LocalizationText>(l => l.key = "Setting");
+        foreach (var key in new[] { "Area", "Rotation", "AttackLeft", "AttackRight", "Language" })
+        {
+            Txt(panel, key + "Label").transform.Add<LocalizationText>(l => l.key = key);
+        }
         setting.settingUI = panel.gameObject;
         setting.attackJoystickAreaSlider = Sld(panel, "AreaSlider", 0, 1, _ => setting.AreaSliderOnChange());
         setting.attackJoystickRotationSlider = Sld(panel, "RotationSlider", 1, 15, _ => setting.RotationSliderOnChange());

@@ -135,6 +135,10 @@ public class SessionTests : HostTest
         Assert.True(left.visible);
         Assert.Equal((0.6f, 10f, 1), (PlayerPrefs.GetFloat("AttackJoystickArea"), PlayerPrefs.GetFloat("JoystickRotation"), PlayerPrefs.GetInt("AttackBtnLeft")));
         Assert.Equal(SystemLanguage.English, LTLocalization.Language);
+        Assert.Equal("Settings", Text("Canvas/Setting/SettingBtn/Text"));
+        Do("click Canvas/Setting/SettingBtn", "select " + P + "/Language 0");
+        Assert.Equal("设置", Text("Canvas/Setting/SettingBtn/Text"));
+        Assert.False(Logged("has no receiver"));
     }
 
     [Fact]
