@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -30,7 +31,7 @@ public static class LTLocalization
         if (entries == null)
         {
             entries = new Dictionary<string, string[]>();
-            foreach (var line in File.ReadAllLines(DataPath)) entries[line.Split(',')[0]] = line.Split(',');
+            foreach (var row in File.ReadAllLines(DataPath).Select(line => line.Split(','))) entries[row[0]] = row;
         }
         return entries[key][Language == SystemLanguage.English ? 2 : 1];
     }
