@@ -54,6 +54,8 @@ public static class Program
     static readonly List<string> loaded = new List<string>();
     static readonly List<(FieldInfo field, object value)> statics = new List<(FieldInfo, object)>();
     static Changes changes;
+    // The device's locale, as the engine hands it to the game.
+    static readonly CultureInfo deviceCulture = CultureInfo.CurrentCulture;
 
     static int Main()
     {
@@ -75,7 +77,7 @@ public static class Program
     /// <summary>A fresh engine and game (static fields as a new process has them), then "Launcher"; tests boot this way.</summary>
     public static void Boot(string dataDir)
     {
-        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = deviceCulture;
         Engine.Reset();
         Engine.DataDir = dataDir;
         peers.Clear();

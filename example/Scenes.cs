@@ -98,7 +98,7 @@ public static class GameScenes
         var ui = UI("LiveLauncherUI", canvas).Add<LiveLauncherUI>();
         ui.dropServer = Drop(ui.transform, "DropServer", "国服", "亚洲", "日本", "美国", "默认");
         ui.dropServer.onValueChanged.AddListener(_ => ui.OnServerValueChanged());
-        ui.dropMode = Drop(ui.transform, "DropMode", "生存", "计时", "团队");
+        ui.dropMode = Drop(ui.transform, "DropMode", "生存", "计时", "团队", "离线");
         ui.dropMode.onValueChanged.AddListener(_ => ui.OnModeValueChanged());
 
         var rank = UI("RankItem", canvas);
@@ -141,18 +141,19 @@ public static class GameScenes
         lgm.propsArray = new GameObject[0];
         lgm._liveGameOverUI = overUI;
         lgm.miniMap = miniMap;
-        gm.Add<LiveModeManager>()._LiveGameManagerArray = new[] { lgm, lgm, lgm };
+        gm.Add<LiveModeManager>()._LiveGameManagerArray = new[] { lgm, lgm, lgm, lgm };
 
         var poison = Go("PoisonCircle");
         var pc = poison.Add<PoisonCircleControl>();
         View(poison, 2, pc);
-        pc.maxCircle = Go("MaxCircle", poison, active: false).Add<HeGizmosCircle>();
+        pc.maxCircle = Go("MaxCircle", poison, 10, 0, 10, active: false).Add<HeGizmosCircle>();
         pc.minCircle = Go("MinCircle", poison, active: false).Add<HeGizmosCircle>();
         pc.waitTimeSlider = Sld(canvas, "PoisonTime", 0, 1);
         pc.waitTimeMax = 30;
         pc.circleR = new[] { 300, 200, 120, 60, 20 };
         pc.speedvalues = new[] { 0.05f, 0.05f, 0.06f, 0.08f, 0.1f };
-        pc.p_array = Polygon(poison);
+        // The play area's outline: a safe zone's centre is picked inside it.
+        pc.p_array = new[] { Go("P1", poison, -60, 0, -120), Go("P2", poison, 120, 0, -120), Go("P3", poison, 120, 0, 120), Go("P4", poison, -60, 0, 120) };
         pc.testCheck = Go("TestCheck", poison, 60, 0, 60);
         var master = Go("MasterControl");
         View(master, 3, master.Add<TestMasterControl>());

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 /// Exposes pointer callbacks as delegates, plus a long press that fires once after the pointer is
 /// held longer than durationThreshold seconds.
 /// </summary>
-public class EventTriggerListener : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerExitHandler, IPointerClickHandler {
+public class EventTriggerListener : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler {
     public delegate void VoidDelegate(GameObject go);
 
     [Tooltip("How long must pointer be down on this object to trigger a long press")]

@@ -72,7 +72,7 @@ public class LiveAnimation : Photon.MonoBehaviour {
 
     public void PlayAttckError()
     {
-        photonView.RPC("PlayAttackErrorAudio", PhotonTargets.All, transform.position);
+        photonView.RPC("PlayAttackErrorAudio", PhotonTargets.All, GetWeaponType(), transform.position);
     }
 
     public void PlayMove(float moveValue)

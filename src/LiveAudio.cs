@@ -34,7 +34,7 @@ public class LiveAudio : MonoBehaviour {
 
     public void PlayFootStepAudio()
     {
-        if (StepDeley < 0)
+        if (isPlayAudio && StepDeley < 0)
         {
             // Index 0 is skipped, then the chosen clip is swapped into slot 0, so the same step
             // never plays twice in a row. Needs at least two clips.

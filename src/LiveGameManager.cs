@@ -25,7 +25,7 @@ public class LiveGameManager : Photon.MonoBehaviour, IPunObservable
 
 		public int allPropsCount;
 
-		private float oldServerTime;
+		private double oldServerTime;
 
 		private float serverDeltaTime;
 
@@ -96,8 +96,8 @@ public class LiveGameManager : Photon.MonoBehaviour, IPunObservable
 					_GameMode = new LiveTeamMode();
 						break;
 				case GameMode.Offline:
-						// Offline leaves _GameMode null, and the InitMode call below would then
-						// throw.
+						// Offline plays by the base rules; LiveWeaponCheck counts no hits in it.
+					_GameMode = new LiveLiveMode();
 						break;
 				}
 				_GameMode.InitMode(createPlayerParent);
@@ -258,9 +258,9 @@ public class LiveGameManager : Photon.MonoBehaviour, IPunObservable
 				if (oldServerTime == 0) {
 						serverDeltaTime = 0;
 				} else {
-						serverDeltaTime = (float)PhotonNetwork.time - oldServerTime;
+						serverDeltaTime = (float)(PhotonNetwork.time - oldServerTime);
 				}
-				oldServerTime = (float)PhotonNetwork.time;
+				oldServerTime = PhotonNetwork.time;
 				gameRunTime += serverDeltaTime;
 
 				if (!isGameOver) {

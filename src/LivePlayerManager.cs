@@ -495,7 +495,7 @@ public class LivePlayerManager : Photon.PunBehaviour, IPunObservable
 
             if (!isDeath)
             {
-                Health -= hitValue * ServiceDataManager.parameterDic["LIVE_HEALTH_CHANGE"] * (1 - GetDef());
+                Health -= hitValue * ServiceDataManager.parameterDic["LIVE_HEALTH_CHANGE"] * (1 - GetDef()) * defValue;
             }
 
             if (Health <= 0.01f * ServiceDataManager.parameterDic["LIVE_HEALTH_CHANGE"])

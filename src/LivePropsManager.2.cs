@@ -155,6 +155,7 @@ public class LivePropsManager : Photon.PunBehaviour
             {
                 case PropType.consumption:
                     PropCountControl(pp, item.count);
+                    LivePropsUI.Instance.AddProp(pp.PropId, pp.PropIconPath, pp.PropName, FindPlayerProp(pp.PropId).count);
                     break;
                 case PropType.remoteWeapon:
                     StartCoroutine(ReconnWeapon(item));
@@ -185,7 +186,7 @@ public class LivePropsManager : Photon.PunBehaviour
         weaponBase.bullteCountCurr = item.otherValue;
         photonView.RPC("SetWeaponParent", PhotonTargets.AllBuffered, weaponBase.photonView.viewID, weaponBase.equipmentType);
         weaponBase.photonView.RPC("SetWeaponActiveRPC", PhotonTargets.All, false);
-        liveGunList.Add(weaponBase);
+        AddWeaponControl(weaponBase);
         if (weaponBase.weaponId == LiveStaticValue.GetPlayerCurrentWeapon())
         {
             _LivePlayerManager.SetCurrWeapon(weaponBase);
@@ -201,6 +202,7 @@ public class LivePropsManager : Photon.PunBehaviour
         }
         bodyDef = view.GetComponent<LiveDefBase>();
         photonView.RPC("SetWeaponParent", PhotonTargets.AllBuffered, bodyDef.photonView.viewID, bodyDef.equipmentType);
+        LivePropsUI.Instance.AddDefBody(bodyDef.defId, bodyDef.iconPath, bodyDef.defName);
     }
     IEnumerator ReconnDefHead(ReConnProp item)
     {
@@ -212,6 +214,7 @@ public class LivePropsManager : Photon.PunBehaviour
         }
         headDef = view.GetComponent<LiveDefBase>();
         photonView.RPC("SetWeaponParent", PhotonTargets.AllBuffered, headDef.photonView.viewID, headDef.equipmentType);
+        LivePropsUI.Instance.AddDefHead(headDef.defId, headDef.iconPath, headDef.defName);
     }
 
     /// <summary>

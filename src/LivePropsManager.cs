@@ -54,7 +54,7 @@ public class LivePropValue
             "Sprite/guo", "Net_Pickup/Def_Pickup_Head_1", "Net_Def/Def_Head_1");
         PropProperties propProperties31 = new PropProperties("2016", "头盔2", "枪", 10, PropType.defHead, 2.0f, false, 0.0f,
             "Sprite/guo", "Net_Pickup/Def_Pickup_Head_2", "Net_Def/Def_Head_2");
-        PropProperties propProperties33 = new PropProperties("2017", "头盔2", "枪", 10, PropType.defHead, 2.0f, false, 0.0f,
+        PropProperties propProperties33 = new PropProperties("2017", "头盔3", "枪", 10, PropType.defHead, 2.0f, false, 0.0f,
             "Sprite/guo", "Net_Pickup/Def_Pickup_Head_3", "Net_Def/Def_Head_3");
 
         // Consumables that show nothing in hand pass an empty ShowItemPath.

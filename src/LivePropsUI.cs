@@ -384,7 +384,7 @@ public class LivePropsUI : MonoBehaviour
     public void SubtractProp(string propId, string propIconPath, string propName, int count)
     {
         // A count of 0 means the prop is gone, so its selection is dropped too.
-        if(count == 0)
+        if(count == 0 && choosePropId == propId)
         {
             choosePropId = string.Empty;
         }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class LiveStaticValue
@@ -68,9 +69,8 @@ public class LiveStaticValue
 
 		public static void SetPlayerPosi(Vector3 value)
 		{
-				// Uses the current culture's float text, so a decimal comma would clash with the
-				// ',' separator on reading.
-				string temp = value.x + "," + value.y + "," + value.z;
+				// Invariant float text, so no decimal comma clashes with the ',' separator on reading.
+				string temp = value.x.ToString(CultureInfo.InvariantCulture) + "," + value.y.ToString(CultureInfo.InvariantCulture) + "," + value.z.ToString(CultureInfo.InvariantCulture);
 				PlayerPrefs.SetString("PlayerPosi", temp);
 		}
 
@@ -80,15 +80,15 @@ public class LiveStaticValue
 				string temp = PlayerPrefs.GetString("PlayerPosi");
 				string[] posi = temp.Split(',');
 				Vector3 value = Vector3.zero;
-				value.x = float.Parse(posi[0]);
-				value.y = float.Parse(posi[1]);
-				value.z = float.Parse(posi[2]);
+				value.x = float.Parse(posi[0], CultureInfo.InvariantCulture);
+				value.y = float.Parse(posi[1], CultureInfo.InvariantCulture);
+				value.z = float.Parse(posi[2], CultureInfo.InvariantCulture);
 				return value;
 		}
 
 		public static void SetPlayerRotation(Vector3 value)
 		{
-				string temp = value.x + "," + value.y + "," + value.z;
+				string temp = value.x.ToString(CultureInfo.InvariantCulture) + "," + value.y.ToString(CultureInfo.InvariantCulture) + "," + value.z.ToString(CultureInfo.InvariantCulture);
 				PlayerPrefs.SetString("PlayerRotation", temp);
 		}
 
@@ -97,9 +97,9 @@ public class LiveStaticValue
 				string temp = PlayerPrefs.GetString("PlayerRotation");
 				string[] posi = temp.Split(',');
 				Vector3 value = Vector3.zero;
-				value.x = float.Parse(posi[0]);
-				value.y = float.Parse(posi[1]);
-				value.z = float.Parse(posi[2]);
+				value.x = float.Parse(posi[0], CultureInfo.InvariantCulture);
+				value.y = float.Parse(posi[1], CultureInfo.InvariantCulture);
+				value.z = float.Parse(posi[2], CultureInfo.InvariantCulture);
 				return value;
 		}
 

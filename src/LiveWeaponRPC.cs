@@ -36,7 +36,7 @@ public class LiveWeaponRPC : MonoBehaviour {
     {
         LiveWeaponBase _lwb = GetComponent<LiveWeaponBase>();
         _lwb.weaponLevel = 1;
-        _lwb.bullteCountCurr = 0;
+        _lwb.bullteCountCurr = bullteCount;
     }
 
     [PunRPC]

@@ -53,6 +53,7 @@ public class PoisonCircleControl : Photon.PunBehaviour, IPunObservable
         maxCircle.radius = 450f;
         oldCircleR = maxCircle.radius;
         SerializeMaxValue = 450f;
+        SerializeMaxPosi = oldPosi = maxCircle.transform.position;
         waitTime = waitTimeMax;
         // circleR and speedvalues are read by the same index, so both need at least as many
         // entries as there are stages.
@@ -232,8 +233,8 @@ public class PoisonCircleControl : Photon.PunBehaviour, IPunObservable
         // 0.7*value. Its corner distance is 0.7*√2 ≈ 0.99 of value, which still keeps the centre
         // within range.
         SerializeMinPosi = new Vector3(x + maxCircle.transform.position.x, 1, z + maxCircle.transform.position.z);
-        // This rerolls recursively while the point lies inside the p_array polygon, so p_array
-        // outlines the area a centre must avoid.
+        // This rerolls recursively while the point lies outside the p_array polygon, the play
+        // area's boundary.
         Check(value);
     }
 
@@ -249,7 +250,7 @@ public class PoisonCircleControl : Photon.PunBehaviour, IPunObservable
         {
             p_arraym[i] = new Vector2(p_array[i].position.x, p_array[i].position.z);
         }
-        if (IsPointInPolygon(vec, p_arraym))
+        if (!IsPointInPolygon(vec, p_arraym))
         {
             GetRandomMinPosi(value);
             Debug.Log("重置数据");

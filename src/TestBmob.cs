@@ -33,9 +33,9 @@ public class TestBmob : MonoBehaviour
         dateBmobQuery.WhereEqualTo("isDrop", true);
         bmobUnity.Find<PropsServerData>("Props", dateBmobQuery, (resp, exception) =>
         {
-            // Query failures are dropped without any log.
             if (exception != null)
             {
+                print("查询失败, 失败原因为： " + exception.Message);
                 return;
             }
             List<PropsServerData> list = resp.results;

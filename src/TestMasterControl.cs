@@ -3,7 +3,7 @@ using System.Collections;
 
 /// <summary>
 /// Non-master clients probe the master every 2 s. If no reply comes within 0.7 s, the client with
-/// the lowest published ping takes the master role.
+/// the lowest published ping, other than the master, takes the master role.
 /// </summary>
 public class TestMasterControl : Photon.PunBehaviour
 {
@@ -79,11 +79,12 @@ public class TestMasterControl : Photon.PunBehaviour
     private PhotonPlayer GetPingMinPlayer()
     {
         PhotonPlayer player = null;
-        // Players reporting 500 or more are never chosen. If none qualifies, the result is null.
+        // Players reporting 500 or more are never chosen, nor is the unanswering master. If none
+        // qualifies, the result is null.
         int ping = 500;
         for (int i = 0; i < PhotonNetwork.playerList.Length; i++)
         {
-            if (PhotonNetwork.playerList[i].GetCustomPing() < ping)
+            if (!PhotonNetwork.playerList[i].IsMasterClient && PhotonNetwork.playerList[i].GetCustomPing() < ping)
             {
                 player = PhotonNetwork.playerList[i];
                 ping = PhotonNetwork.playerList[i].GetCustomPing();

@@ -172,17 +172,18 @@ public class CombatTests : HostTest
         Assert.Equal(1, Sent("RPC SetPoisonMessage(view 2) [\"白圈已刷新，红圈还有30秒开始扩散。\"]"));
         Assert.True(pc.maxCircle.gameObject.activeSelf && pc.minCircle.gameObject.activeSelf);
         Assert.Equal(new[] { 450f, 300f }, new[] { pc.maxCircle.radius, pc.minCircle.radius });
-        OutsidePolygonWithin(pc, 450 - 300 - 20);
+        Assert.Equal(new Vector3(10, 0, 10), pc.maxCircle.transform.position);
+        InsidePolygonWithin(pc, 450 - 300 - 20);
         pc.waitTime = 0.1f;
         Do("wait 2");
         Assert.Equal("红圈开始扩散，请尽快进入白圈内。", Text(Msg));
         Assert.InRange(pc.maxCircle.radius, 430, 440);
     }
 
-    static void OutsidePolygonWithin(PoisonCircleControl pc, float reach)
+    static void InsidePolygonWithin(PoisonCircleControl pc, float reach)
     {
         var c = pc.minCircle.transform.position;
-        Assert.False(pc.IsPointInPolygon(new Vector2(c.x, c.z), pc.p_array.Select(p => new Vector2(p.position.x, p.position.z)).ToArray()));
+        Assert.True(pc.IsPointInPolygon(new Vector2(c.x, c.z), pc.p_array.Select(p => new Vector2(p.position.x, p.position.z)).ToArray()));
         Assert.InRange(Vector2.Distance(new Vector2(c.x, c.z), new Vector2(pc.maxCircle.transform.position.x, pc.maxCircle.transform.position.z)), 0, reach);
     }
 
@@ -191,6 +192,7 @@ public class CombatTests : HostTest
     {
         const string B = "Canvas/LauncherView/Btns/", Circle = "peer state bob 2 f:{0} f:3 v:{1} v:100,1,100 i:0 b:false f:20 f:0 f:0 b:false b:true f:450 v:0,0,0";
         Register();
+        PhotonCloud.Ping = 120; // too slow a link to take the master role from bob, who answers no probe
         Do("peer add bob", "peer room bob", "click " + B + "MatchingBtn", "peer load bob GameSceneBig", "wait 3", "peer spawn bob", "peer rpc bob 1 ChangePlayerCountRPC i:1");
         me = LivePlayerManager.LocalPlayerInstance.GetComponent<LivePlayerManager>();
         var pc = PoisonCircleControl.Instance;
@@ -295,7 +297,7 @@ public class CombatTests : HostTest
         Assert.StartsWith("红圈还有23.1", Text(Msg));
         Assert.Equal(200, pc.minCircle.radius);
         Assert.Equal(300, pc.maxCircle.radius, 1);
-        OutsidePolygonWithin(pc, 300 - 200 + 1);
+        InsidePolygonWithin(pc, 300 - 200 + 1);
         pc.index = pc.circleR.Length - 1;
         pc.waitTime = 0;
         pc.moveTime = 30;

@@ -171,6 +171,8 @@ public class MatchItemTests : HostTest
         Assert.InRange(me.GetLineTime(), 23, 25);
         Assert.InRange(me.GetDefTime(), 13.9f, 15);
         Assert.Equal(new[] { 1f, 1f }, new[] { Fill("Canvas/LightBuff"), Fill("Canvas/DefBuff") });
+        Do($"peer rpc bob {me.photonView.viewID} RPCBeHit f:0.2 i:1 s:bob");
+        Assert.Equal(90, me.Health, 1); // the defence halves the hit
         Give("0007");
         Give("0007");
         Do("click " + Q + "Weapons", "wait 0.2");
@@ -212,13 +214,17 @@ public class MatchItemTests : HostTest
         Enter();
         Give("1003");
         Give("1003");
-        Do("click " + W + "1", "click Canvas/PackgeBtn", "toggle " + P + "6)", "click Canvas/Packge/Drop");
+        Do("click " + W + "1", "joy AttackJoystick2 0 -1", "wait 0.1", "joy AttackJoystick2 release");
+        Assert.Equal("4/5", Text(W + "1/Count"));
+        Do("click Canvas/PackgeBtn", "toggle " + P + "6)", "click Canvas/Packge/Drop");
         Assert.Equal(2, Object.FindObjectsOfType<LivePickupItem>().Count(p => p.propId == "1003"));
         Assert.Equal("1000", me.GetCurrWeapon().weaponId);
         float z = me.transform.position.z;
         Do("move 0 1 1"); // the fist's speed again, not the rifle's 0.85
         Assert.Equal(4, me.transform.position.z - z, 1);
         Assert.Equal(new[] { "", "" }, new[] { Find(W + "1").GetComponent<LivePropIconView>().propId, Find(P + "6)").GetComponent<LivePropIconView>().propId });
+        Give("1003"); // the pooled rifle comes back at level 1 with the bullets it was dropped with
+        Assert.Equal(("4/5", 1), (Text(W + "1/Count"), Weapon("1003").weaponLevel));
         Give("2010");
         Do("toggle " + P + "9)", "click Canvas/Packge/Drop");
         Assert.Null(Props.bodyDef);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -49,6 +50,9 @@ public class SessionTests : HostTest
             $"Lv{w.weaponLevel} {p.GetBullteCount(w.weaponId)} body {p.bodyDef?.defId} head {p.headDef?.defId} {item} {p.CheckPorpIsExists(item)}";
     }
 
+    // The item slots of the HUD and the backpack.
+    static string Slots() => string.Join("|", new[] { "Canvas/Packge", "Canvas/Weapons", "Canvas/Tool" }.SelectMany(p => Find(p).GetComponentsInChildren<Text>(true)).Select(t => t.text));
+
     static void HitAndKill() => Do("peer rpc bob " + Me.GetComponent<PhotonView>().viewID + " RPCBeHit f:0.2 i:1 s:bob", "peer rpc bob 1 SetKillMessageRPC s:alice s:carol");
 
     static void Click(params string[] paths) => Do(paths.Select(p => "click " + p).ToArray());
@@ -82,14 +86,19 @@ public class SessionTests : HostTest
         var ids = PickUp(PropType.remoteWeapon, PropType.defBody, PropType.defHead, PropType.consumption);
         Do("click Canvas/Weapons/ListTool/Weapon1", "joy AttackJoystick2 1 0", "wait 0.5", "joy AttackJoystick2 release");
         HitAndKill();
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo.CurrentCulture = comma; // a device whose locale writes a decimal comma
         string before = State(ids[3]);
         Assert.Contains("kills 1 weapon " + ids[0], before);
         Assert.DoesNotMatch(@" (\d+)/\1 ", before); // a shot was fired
+        string slots = Slots();
         Do("restart", "wait 2");
         Assert.Equal("是否重新加入游戏？", Text(Box + "/Text"));
         Do("click " + Box + "/YesBtn", "wait 2");
         Assert.Equal("GameSceneBig", Engine.ActiveScene);
         Assert.Equal(before, State(ids[3]));
+        Assert.Equal(slots, Slots());
         Assert.False(LiveStaticValue.GetClientReconnectAndRejoin());
     }
 
@@ -241,9 +250,9 @@ public class SessionTests : HostTest
             }
             Do("peer rpc bob 3 AddValue");
         }
-        Do("wait 3");
         Assert.False(PhotonNetwork.isMasterClient);
-        Do("peer prop bob livePing i:120", "wait 2.5");
+        // Unanswered now: bob's published ping is the lowest, but he is the master that no longer answers.
+        Do("wait 3");
         Assert.True(PhotonNetwork.isMasterClient);
         Assert.True(Logged("切换主机alice"));
         Assert.Contains("Master #02 'alice'", Bob.Received);
@@ -266,6 +275,10 @@ public class SessionTests : HostTest
         Click(S + "LeaveBtn", Box + "/YesBtn");
         Do("wait 1");
         Assert.Equal(("亚洲", "团队"), (Text(L + "DropServer/Label"), Text(L + "DropMode/Label")));
+        // Offline plays by the base rules, and its player is made.
+        Do("select " + L + "DropMode 3", "click Canvas/LauncherView/Btns/MatchingBtn", "peer leave bob", "peer join bob", "wait 10.5");
+        Assert.IsType<LiveLiveMode>(LiveGameManager.Instance._GameMode);
+        Assert.Equal("alice", LivePlayerManager.LocalPlayerInstance.GetComponent<PhotonView>().owner.NickName);
     }
 
     [Fact]

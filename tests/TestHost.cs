@@ -17,6 +17,7 @@ public abstract class HostTest : IDisposable
     {
         UnityEngine.Random.InitState(1);
         Program.Boot(dataDir);
+        System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
     }
 
     public void Dispose()
