@@ -543,7 +543,7 @@ public class LauncherLogic : BaseLogic
     void CreateRoom()
     {
         Debug.Log("没有合适的房间,那就创建一个房间");
-        int playerNumber = (int)ServiceDataManager.parameterDic["LIVE_MAX_PLAYER"];
+        int playerNumber = ServiceDataManager.parameterDic["LIVE_MAX_PLAYER"];
         ExitGames.Client.Photon.Hashtable customRoomProperties = new ExitGames.Client.Photon.Hashtable(){ {"Mode",0}};
         // Mode is exposed to the lobby so JoinRandomRoom can filter on it. PlayerTtl of 8000 ms
         // keeps a dropped player's slot for rejoin. The (byte) cast wraps values above 255.
@@ -557,7 +557,7 @@ public class LauncherLogic : BaseLogic
     /// </summary>
     void JoinRandomRoom()
     {
-        int playerNumber = (int)ServiceDataManager.parameterDic["LIVE_MAX_PLAYER"];
+        int playerNumber = ServiceDataManager.parameterDic["LIVE_MAX_PLAYER"];
 		ExitGames.Client.Photon.Hashtable expectedCustomRoomProperties = new ExitGames.Client.Photon.Hashtable() { { "Mode", 0 }};
         PhotonNetwork.JoinRandomRoom(expectedCustomRoomProperties,(byte)playerNumber);
     }

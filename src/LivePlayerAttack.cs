@@ -55,7 +55,7 @@ public class LivePlayerAttack : Photon.PunBehaviour
             attackTouchDown = true;
             downTime = Time.time;
         }
-        else if(livePlayerManager.GetCurrWeapon().equipmentType == global::EquipmentType.Throwing)
+        else if(livePlayerManager.GetCurrWeapon().equipmentType == EquipmentType.Throwing)
         {
             ((LiveWeaponThrows)(livePlayerManager.GetCurrWeapon())).ReadyShoot();
             throwPoint.SetActive(true);
@@ -80,7 +80,7 @@ public class LivePlayerAttack : Photon.PunBehaviour
             StartCoroutine(CheckUp());
             
         }
-        else if (livePlayerManager.GetCurrWeapon().equipmentType == global::EquipmentType.Throwing)
+        else if (livePlayerManager.GetCurrWeapon().equipmentType == EquipmentType.Throwing)
         {
 
             livePlayerManager.GetCurrWeapon().Shoot();
@@ -113,7 +113,7 @@ public class LivePlayerAttack : Photon.PunBehaviour
     bool CheckCanAutoType(EquipmentType weaponType)//当可以长按自动连发时
     {
         bool a = false;
-        if (weaponType == global::EquipmentType.Gun || weaponType == global::EquipmentType.Sword)
+        if (weaponType == EquipmentType.Gun || weaponType == EquipmentType.Sword)
         {
             a = true;
         }
@@ -218,12 +218,12 @@ public class LivePlayerAttack : Photon.PunBehaviour
             if (livePlayerManager.GetCurrWeapon() != null)
             {
                 bool state = false;
-                if (livePlayerManager.GetCurrWeapon().equipmentType == global::EquipmentType.Gun )
+                if (livePlayerManager.GetCurrWeapon().equipmentType == EquipmentType.Gun )
                 {
                     // Guns get how long the trigger has been held.
                     state = livePlayerManager.GetCurrWeapon().Shoot(Time.time - downTime);
                 }
-                else if (livePlayerManager.GetCurrWeapon().equipmentType == global::EquipmentType.Sword )
+                else if (livePlayerManager.GetCurrWeapon().equipmentType == EquipmentType.Sword )
                 {
                     livePlayerManager.GetCurrWeapon().Shoot();
                     state = true;
@@ -279,12 +279,12 @@ public class LivePlayerAttack : Photon.PunBehaviour
             if (livePlayerManager.GetCurrWeapon() != null)
             {
                 bool state = false;
-                if (livePlayerManager.GetCurrWeapon().equipmentType == global::EquipmentType.Gun)
+                if (livePlayerManager.GetCurrWeapon().equipmentType == EquipmentType.Gun)
                 {
                     state = livePlayerManager.GetCurrWeapon().Shoot();
                 }
 
-                else if (livePlayerManager.GetCurrWeapon().equipmentType == global::EquipmentType.Sword )
+                else if (livePlayerManager.GetCurrWeapon().equipmentType == EquipmentType.Sword )
                 {
                     livePlayerManager.GetCurrWeapon().Shoot();
                     state = true;

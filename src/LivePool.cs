@@ -79,7 +79,7 @@ public class LivePool : MonoBehaviour, IPunPrefabPool {
             GameObject prefabGO = GetPrefabs(prefabId);
 
             if (prefabGO != null) {
-                go = (GameObject)GameObject.Instantiate(prefabGO, position, rotation);
+                go = GameObject.Instantiate(prefabGO, position, rotation);
                 // The name must stay equal to prefabId, because Destroy finds the return list by
                 // gameObject.name.
                 go.name = prefabId;
@@ -95,7 +95,7 @@ public class LivePool : MonoBehaviour, IPunPrefabPool {
             GameObject prefabGO = GetPrefabs(prefabId);
 
             if (prefabGO != null) {
-                go = (GameObject)GameObject.Instantiate(prefabGO, position, rotation);
+                go = GameObject.Instantiate(prefabGO, position, rotation);
                 go.name = prefabId;
             }
             else {

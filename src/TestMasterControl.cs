@@ -60,7 +60,7 @@ public class TestMasterControl : Photon.PunBehaviour
                 PhotonPlayer player = GetPingMinPlayer();//获取信号最好的客户端值
                 // Every client picks from the same shared pings, so only the chosen one claims
                 // master. A local ping of 90 or more prevents claiming at all.
-                if ((object)player == (object)PhotonNetwork.player)//为自己，转变为主机
+                if (player == PhotonNetwork.player)//为自己，转变为主机
                 {
                     PhotonNetwork.SetMasterClient(player);
                 }
