@@ -368,7 +368,7 @@ public class LiveGameManager : Photon.MonoBehaviour, IPunObservable
 						for (int i = 0; i < liveHouseList[createIndex].createPropPoints.Length; i++) {
 								for (int j = 0; j < ServiceDataManager.propsServerDataList.Count; j++) {
 										Vector3 createPoint = liveHouseList[createIndex].createPropPoints[i].transform.position;
-										bool isInstan = InstantiateProp(createPoint, ServiceDataManager.propsServerDataList[j]);
+										InstantiateProp(createPoint, ServiceDataManager.propsServerDataList[j]);
 								}
 						}
 						// createIndex is sent to other clients, so a new master carries on from

@@ -8,12 +8,9 @@ public class LiveLoadSpriteToIcon
     //载入图片
     private static Sprite loadSprite(string spritePath)
     {   //场景UILoadingIcon的Icon图片下为Sepr_Stage
-        Sprite newSprite = null;
         // The path must name a Resources prefab with a SpriteRenderer, or this line throws.
-        GameObject whatever = Resources.Load(spritePath) as GameObject;
-        newSprite = whatever.GetComponent<SpriteRenderer>().sprite;
-
-        return newSprite;
+        GameObject spritePrefab = Resources.Load(spritePath) as GameObject;
+        return spritePrefab.GetComponent<SpriteRenderer>().sprite;
     }
 
     //设置图片

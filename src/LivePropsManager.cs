@@ -399,7 +399,7 @@ public class LivePropsManager : Photon.PunBehaviour
                 _LivePlayerManager.SetDefTime(15, 0.5f);
                 break;
             case "0009":
-                GameObject objCrow = PhotonNetwork.Instantiate(pp.ShowItemPath, transform.position, transform.rotation, 0);
+                PhotonNetwork.Instantiate(pp.ShowItemPath, transform.position, transform.rotation, 0);
                 break;
             case "0006":
                 GameObject objDummy = PhotonNetwork.Instantiate(pp.ShowItemPath, transform.position, transform.rotation, 0);
@@ -584,8 +584,7 @@ public class LivePropsManager : Photon.PunBehaviour
 
     public bool CheckPorpIsExists(string propId)
     {
-        bool isGeted = playerPropList.Exists(pp => pp.propId == propId);
-        return isGeted;
+        return playerPropList.Exists(pp => pp.propId == propId);
     }
 
     public bool CheckPickUpWeapon(string weaponId)
@@ -641,14 +640,12 @@ public class LivePropsManager : Photon.PunBehaviour
 
     internal PropProperties GetPropDetail(string propId)
     {
-        PropProperties pp = LivePropValue.GetInstance().GetPropperties(propId);
-        return pp;
+        return LivePropValue.GetInstance().GetPropperties(propId);
     }
 
     internal LiveWeaponBase GetWeaponDetail(string weaponId)
     {
-        LiveWeaponBase pp = FindLiveWeaponBase(weaponId);
-        return pp;
+        return FindLiveWeaponBase(weaponId);
     }
 
     public int GetBullteCount()

@@ -87,14 +87,12 @@ public class LiveWeaponBase : Photon.MonoBehaviour
 
     public bool CheckTagIsPlayer(string tag)
     {
-        bool isPlayer = tag == "Player";
-        return isPlayer;
+        return tag == "Player";
     }
 
     public bool CheckTagIsPlayerBuilding(string tag)
     {
-        bool ctb = tag == "PlayerBuilding";
-        return ctb;
+        return tag == "PlayerBuilding";
     }
 
     public virtual void HitPlayer(PhotonView otherPV)
@@ -111,10 +109,8 @@ public class LiveWeaponBase : Photon.MonoBehaviour
 
     public float GetBulletTime(float distance)
     {
-        float t = 0f;
         // Bullets fly at 80 units/s. A 40 unit shot takes 0.5 s.
-        t = distance / 80f;
-        return t;
+        return distance / 80f;
     }
 
     /// <summary>

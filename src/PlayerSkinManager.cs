@@ -23,8 +23,7 @@ public class PlayerSkinManager
     public static Texture2D LoadTexutre(string textureName)
     {
         // Returns null when no texture has that name.
-        Texture2D texture = Resources.Load("PlayerModel/Texture/" + textureName) as Texture2D;
-        return texture;
+        return Resources.Load("PlayerModel/Texture/" + textureName) as Texture2D;
     }
     /// <summary>
     /// 模型的加载
