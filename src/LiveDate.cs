@@ -43,21 +43,21 @@ public class LiveDate {
 
 
     //时时比较当前时间
-    public static bool BiJiao(string DateTime2) {
+    public static bool BiJiao(string timeString) {
         // True while now is less than 14 seconds after the stamp. For example, a stamp of 12:00:00
         // stays true until 12:00:14. An empty string returns false.
-        bool b = false;
-        if (DateTime2 != string.Empty) {
-            DateTime DateTime1 = DateTime.Now;
+        bool isInTime = false;
+        if (timeString != string.Empty) {
+            DateTime now = DateTime.Now;
             // The input must match the GetNowTime format exactly, or ParseExact throws.
-            DateTime DateTime3 = DateTime.ParseExact(DateTime2, "yyyy-MM-dd HH:mm:ss", CultureInfo.CurrentCulture);
+            DateTime stamp = DateTime.ParseExact(timeString, "yyyy-MM-dd HH:mm:ss", CultureInfo.CurrentCulture);
             //实效时间
-            DateTime DateTime4 = DateTime3.AddSeconds(14);
+            DateTime expiryTime = stamp.AddSeconds(14);
 
-            b = DateTime.Compare(DateTime1, DateTime4) < 0;
+            isInTime = DateTime.Compare(now, expiryTime) < 0;
         }
 
-        return b;
+        return isInTime;
     }
 
 

@@ -180,10 +180,10 @@ public class LiveGameManager : Photon.MonoBehaviour, IPunObservable
 
 		#endregion
 
-		#region SetSkillName
+		#region SetKillName
 
 		// 玩家被击杀
-		public void SetSkillName(string killName, string beKillName)
+		public void SetKillName(string killName, string beKillName)
 		{
 				// Runs on the local client when it is killed: shows the loss screen, reports gold
 				// with a last argument of 0, and broadcasts the kill line.

@@ -112,13 +112,13 @@ public class LivePlayerAttack : Photon.PunBehaviour
 
     bool CheckCanAutoType(EquipmentType weaponType)//当可以长按自动连发时
     {
-        bool a = false;
+        bool canAuto = false;
         if (weaponType == EquipmentType.Gun || weaponType == EquipmentType.Sword)
         {
-            a = true;
+            canAuto = true;
         }
 
-        return a;
+        return canAuto;
     }
 
 

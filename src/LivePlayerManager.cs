@@ -237,7 +237,7 @@ public class LivePlayerManager : Photon.PunBehaviour, IPunObservable
 
             if (playerIsGround)
             { //当落到地面监控
-                UpdateShowShadows();
+                UpdateRunAudio();
                 if (parachute.activeInHierarchy)
                 {
                     parachute.SetActive(false);
@@ -572,7 +572,7 @@ public class LivePlayerManager : Photon.PunBehaviour, IPunObservable
                 if (photonView.isMine)
                 {
                     LiveGameManager.Instance.isGameOver = true;
-                    LiveGameManager.Instance.SetSkillName(killName, photonView.owner.NickName);
+                    LiveGameManager.Instance.SetKillName(killName, photonView.owner.NickName);
 
                     photonView.RPC("CreateWoodCase", PhotonTargets.MasterClient, transform.position,transform.rotation);
                 }
@@ -781,7 +781,7 @@ public class LivePlayerManager : Photon.PunBehaviour, IPunObservable
             }
         }
 
-        private void UpdateShowShadows()
+        private void UpdateRunAudio()
         {
             if (_liveAnimation.IsRun() && !isDeath)
             {

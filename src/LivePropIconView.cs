@@ -73,11 +73,11 @@ public class LivePropIconView : MonoBehaviour ,IBeginDragHandler,IDragHandler,IE
 
     //选中开关改变事件
 
-    private void OnChange(bool arg0)
+    private void OnChange(bool isOn)
     {
         // Only switching on shows details. Switching off, including the reset when a slot empties,
         // leaves the panel as it is.
-        if (arg0)
+        if (isOn)
         {
             if(propType == PropType.remoteWeapon)
             {

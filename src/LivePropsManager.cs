@@ -408,9 +408,9 @@ public class LivePropsManager : Photon.PunBehaviour
             case "0007":
                 if (_LivePlayerManager.GetCurrWeapon().equipmentType != EquipmentType.Throwing)
                 {
-                    GameObject objGlove = PhotonNetwork.Instantiate(pp.ShowItemPath, transform.position, Quaternion.identity, 0);
-                    LiveWeaponThrows liveWeaponThrows = objGlove.GetComponent<LiveWeaponThrows>();
-                    LiveWeaponBase liveWeaponBase = objGlove.GetComponent<LiveWeaponBase>();
+                    GameObject objGrenade = PhotonNetwork.Instantiate(pp.ShowItemPath, transform.position, Quaternion.identity, 0);
+                    LiveWeaponThrows liveWeaponThrows = objGrenade.GetComponent<LiveWeaponThrows>();
+                    LiveWeaponBase liveWeaponBase = objGrenade.GetComponent<LiveWeaponBase>();
                     liveWeaponThrows.SetFollow(rightHandPosi, transform);
                     
                     photonView.RPC("SetWeaponParent", PhotonTargets.AllBuffered, liveWeaponBase.photonView.viewID, liveWeaponBase.equipmentType);
@@ -425,9 +425,9 @@ public class LivePropsManager : Photon.PunBehaviour
             case "0008":
                 if (_LivePlayerManager.GetCurrWeapon().equipmentType != EquipmentType.Throwing)
                 {
-                    GameObject objBow = PhotonNetwork.Instantiate(pp.ShowItemPath, transform.position, Quaternion.identity, 0);
-                    LiveWeaponThrows liveWeaponThrows = objBow.GetComponent<LiveWeaponThrows>();
-                    LiveWeaponBase liveWeaponBase = objBow.GetComponent<LiveWeaponBase>();
+                    GameObject objSmokeGrenade = PhotonNetwork.Instantiate(pp.ShowItemPath, transform.position, Quaternion.identity, 0);
+                    LiveWeaponThrows liveWeaponThrows = objSmokeGrenade.GetComponent<LiveWeaponThrows>();
+                    LiveWeaponBase liveWeaponBase = objSmokeGrenade.GetComponent<LiveWeaponBase>();
                     liveWeaponThrows.SetFollow(rightHandPosi, transform);
                     
                     photonView.RPC("SetWeaponParent", PhotonTargets.AllBuffered, liveWeaponBase.photonView.viewID, liveWeaponBase.equipmentType);
@@ -446,10 +446,10 @@ public class LivePropsManager : Photon.PunBehaviour
         PropCountControl(pp, -1);
         //查找当前数量
         int count = 0;
-        PlayerProp pp2 = FindPlayerProp(pp.PropId);
-        if (pp2 != null)
+        PlayerProp playerProp = FindPlayerProp(pp.PropId);
+        if (playerProp != null)
         {
-            count = pp2.count;
+            count = playerProp.count;
         }
 
         LivePropsUI.Instance.SubtractProp(pp.PropId, pp.PropIconPath, pp.PropName, count);
@@ -481,10 +481,10 @@ public class LivePropsManager : Photon.PunBehaviour
         PropCountControl(pp, -1);
         //查找当前数量
         int allCount = 0;
-        PlayerProp pp2 = FindPlayerProp(pp.PropId);
-        if (pp2 != null)
+        PlayerProp playerProp = FindPlayerProp(pp.PropId);
+        if (playerProp != null)
         {
-            allCount = pp2.count;
+            allCount = playerProp.count;
         }
 
         LivePropsUI.Instance.SubtractProp(pp.PropId, pp.PropIconPath, pp.PropName, allCount);

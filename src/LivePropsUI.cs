@@ -123,9 +123,9 @@ public class LivePropsUI : MonoBehaviour
         fireToggle.onValueChanged.AddListener(ChangeFire);
     }
 
-    void ChangeFire(bool arg0)
+    void ChangeFire(bool isOn)
     {
-        lpm.SetAutoAttack(arg0);
+        lpm.SetAutoAttack(isOn);
     }
 
     public void ShowDropArea()
@@ -182,10 +182,10 @@ public class LivePropsUI : MonoBehaviour
         chooseWeaponId = id;
         if(id != string.Empty)
         {
-            LiveWeaponBase pp = lpm.GetWeaponDetail(id);
+            LiveWeaponBase lwb = lpm.GetWeaponDetail(id);
 
-            chooseItemName.text = pp.weaponName;
-            chooseItemRemark.text = pp.weaponRemark;
+            chooseItemName.text = lwb.weaponName;
+            chooseItemRemark.text = lwb.weaponRemark;
         }
         else
         {

@@ -154,10 +154,10 @@ public class LiveWeaponThrows : LiveWeaponBase
                     throwsWaitTime -= LiveGameManager.Instance.GetServerDeltaTime();
                     if (throwsWaitTime <= 0)
                     {
-                        float dis = Time.time - readyTime;
+                        float holdTime = Time.time - readyTime;
                         // Hold time is clamped to 0.7–3.8 s: longer holds throw further and
                         // flatter. At 2 s, forward speed is 480 and upward speed 250.
-                        dis = Mathf.Clamp(dis, 0.7f, 3.8f);
+                        holdTime = Mathf.Clamp(holdTime, 0.7f, 3.8f);
                         // Clearing follow lets physics take over from the hand position.
                         follow = null;
 
@@ -165,9 +165,9 @@ public class LiveWeaponThrows : LiveWeaponBase
                         GetComponent<Collider>().enabled = true;
 
 
-                        Vector3 dirVelocity = dir.forward * forceForward * dis;
+                        Vector3 dirVelocity = dir.forward * forceForward * holdTime;
           
-                        dirVelocity.y = forceUp / dis;
+                        dirVelocity.y = forceUp / holdTime;
                         _rigidbody.velocity = dirVelocity;
 
                         isThrows = false;

@@ -7,22 +7,22 @@ public static class PropsExtensions
 {
     public static void SetCustomFangDanYi(this PhotonPlayer player, string FangDanYiId)
     {
-        var pingProp = new Hashtable
+        var fangDanYiProp = new Hashtable
         {
             {"FangDanYi", FangDanYiId}
         };
 
         // Synced through room custom properties like the ping.
-        player.SetCustomProperties(pingProp);
+        player.SetCustomProperties(fangDanYiProp);
     }
 
     public static string GetCustomFangDanYi(this PhotonPlayer player)
     {
         var userdata = player.CustomProperties;
-        object currentPing;
+        object currentFangDanYi;
         // When the key is missing, the out value is null, so this returns null.
-        if (userdata.TryGetValue("FangDanYi", out currentPing))
-            return (string) currentPing;
-        return (string) currentPing;
+        if (userdata.TryGetValue("FangDanYi", out currentFangDanYi))
+            return (string) currentFangDanYi;
+        return (string) currentFangDanYi;
     }
 }
