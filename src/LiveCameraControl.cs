@@ -10,10 +10,6 @@ public class LiveCameraControl : MonoBehaviour
     private SpriteRenderer _booldSprite;
     public bool isShowBoold = false;
 
-    public LiveCameraControl()
-    {
-    }
-
     private void Start()
     {
         _booldSprite = transform.Find("Blood").GetComponent<SpriteRenderer>();

@@ -11,19 +11,15 @@ public class LiveHouseBest : LiveHouse
 
     private int index = -1;
 
-    public LiveHouseBest()
-    {
-    }
-
     /// <summary>
     /// Empty so the base roof fade never runs here. Floors are switched per height in OnTriggerStay
     /// instead.
     /// </summary>
-    private new void Start()
+    private void Start()
     {
     }
 
-    private new void OnTriggerEnter(Collider other)
+    private void OnTriggerEnter(Collider other)
     {
     }
 
@@ -71,7 +67,7 @@ public class LiveHouseBest : LiveHouse
         }
     }
 
-    private new void OnTriggerExit(Collider other)
+    private void OnTriggerExit(Collider other)
     {
         if (other.tag == "Player" && other.GetComponent<PhotonView>().isMine)
         {

@@ -6,10 +6,6 @@ public class LivePickupItem : Photon.MonoBehaviour
     public string propId;
     public int count = 1;
 
-    public LivePickupItem()
-    {
-    }
-
     private void Start()
     {
     }

@@ -8,10 +8,6 @@ public class LivePlayerBuilding : Photon.MonoBehaviour, IPunObservable
 
     public Transform FX_point;
 
-    public LivePlayerBuilding()
-    {
-    }
-
     [PunRPC]
     public void RPCBeHitMove(float hitValue, int weaponLevel, string shootPlayerName, Vector3 hitPosi)
     {

@@ -10,10 +10,6 @@ public class LiveWeaponFist : LiveWeaponBase
     private float checkDeley;
     private int checkIndex;
 
-    public LiveWeaponFist()
-    {
-    }
-
     private void Start()
     {
         // The first check of the first punch comes 0.2 s after the swing.

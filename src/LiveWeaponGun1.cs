@@ -4,10 +4,6 @@ public class LiveWeaponGun1 : LiveWeaponBase
 {
     public Transform[] point;
 
-    public LiveWeaponGun1()
-    {
-    }
-
     /// <summary>
     /// One ray per point. Each spends a bullet, and the loop stops firing once the count reaches 0.
     /// </summary>
