@@ -337,7 +337,7 @@ public class LiveGameManager : Photon.MonoBehaviour, IPunObservable
 				createPropsTime += serverDeltaTime;
 				// Walks one house, one point and one prop entry per step, with at least 0.5 s
 				// between steps; the timer resets only when a prop actually spawns.
-				if (createPropsTime > 0.5f && createIndex < liveHouseList.Length) {
+				if (createPropsTime > LiveConfig.LIVE_REFRESH_PROPS_TIME && createIndex < liveHouseList.Length) {
 						if (createj < liveHouseList[createIndex].createPropPoints.Length) {
 								if (createi < ServiceDataManager.propsServerDataList.Count) {
 										Vector3 createPoint = liveHouseList[createIndex].createPropPoints[createj].transform.position;
@@ -363,7 +363,7 @@ public class LiveGameManager : Photon.MonoBehaviour, IPunObservable
 				createPropsTime += serverDeltaTime;
 				// Every 0.5 s a whole house is filled: each prop entry is rolled once at each
 				// spawn point of that house.
-				if (createPropsTime > 0.5f && createIndex < liveHouseList.Length) {
+				if (createPropsTime > LiveConfig.LIVE_REFRESH_PROPS_TIME && createIndex < liveHouseList.Length) {
 						createPropsTime = 0;
 						for (int i = 0; i < liveHouseList[createIndex].createPropPoints.Length; i++) {
 								for (int j = 0; j < ServiceDataManager.propsServerDataList.Count; j++) {
@@ -399,7 +399,7 @@ public class LiveGameManager : Photon.MonoBehaviour, IPunObservable
 		void InstantiateProp3(Vector3 createPoint, string createPropName)
 		{
 				createPoint.x += UnityEngine.Random.Range(-1f, 1f);
-				createPoint.y = 0.5f;
+				createPoint.y = LiveConfig.LIVE_PROPS_Y_VALUE;
 				createPoint.z += UnityEngine.Random.Range(-1f, 1f);
 				float odds = 0;
 				switch (createPropName) {
@@ -440,7 +440,7 @@ public class LiveGameManager : Photon.MonoBehaviour, IPunObservable
 
 		void CreateProps_bak2()
 		{
-				if (createPropsTime > 0.5f) {
+				if (createPropsTime > LiveConfig.LIVE_REFRESH_PROPS_TIME) {
 						createPropsTime = 0;
 						float _rate = UnityEngine.Random.value;
 						while (createIndex < liveHouseList.Length) {
@@ -449,7 +449,7 @@ public class LiveGameManager : Photon.MonoBehaviour, IPunObservable
 												if (UnityEngine.Random.value > 0.5f) {
 														Vector3 createPoint = liveHouseList[createIndex].createPropPoints[i].transform.position;
 														createPoint.x += UnityEngine.Random.Range(-1f, 1f);
-														createPoint.y = 0.5f;
+														createPoint.y = LiveConfig.LIVE_PROPS_Y_VALUE;
 														createPoint.z += UnityEngine.Random.Range(-1f, 1f);
 														if (UnityEngine.Random.value > 0.3f) {
 																PhotonNetwork.InstantiateSceneObject(
@@ -474,13 +474,13 @@ public class LiveGameManager : Photon.MonoBehaviour, IPunObservable
 
 		void CreateProps_bak()
 		{
-				if (createPropsTime > 0.5f) {
+				if (createPropsTime > LiveConfig.LIVE_REFRESH_PROPS_TIME) {
 						createPropsTime = 0;
 						float _rate = UnityEngine.Random.value;
-						if (allPropsCount < 40) {
+						if (allPropsCount < LiveConfig.LIVE_PROPS_COUNT) {
 								PhotonNetwork.InstantiateSceneObject(
 										propsArray[UnityEngine.Random.Range(0, propsArray.Length)].name,
-										new Vector3(UnityEngine.Random.Range(-35f, 35f), 0.5f, UnityEngine.Random.Range(-35f, 35f)),
+										new Vector3(UnityEngine.Random.Range(-35f, 35f), LiveConfig.LIVE_PROPS_Y_VALUE, UnityEngine.Random.Range(-35f, 35f)),
 										Quaternion.Euler(new Vector3(0, 0, 90)), 0, null
 								);
 								allPropsCount++;
