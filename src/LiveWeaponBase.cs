@@ -118,18 +118,18 @@ public class LiveWeaponBase : Photon.MonoBehaviour
     /// </summary>
     public bool ReloadBullte()
     {
-        var canR = false;
+        var canReload = false;
         if (equipmentType == EquipmentType.Gun)
         {
             bullteCountCurr = bullteCountMax;
-            canR = true;
+            canReload = true;
         }
         else
         {
-            canR = false;
+            canReload = false;
         }
 
-        return canR;
+        return canReload;
     }
 
     public float GetShootInterval()

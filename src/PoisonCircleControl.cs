@@ -154,10 +154,10 @@ public class PoisonCircleControl : Photon.PunBehaviour, IPunObservable
         if (waitTimeSlider)
         {
             // This mirrors the per-stage wait set in ChangeMax. For example, with waitTimeMax 60
-            // and index 2, sk = 60 - 27.6 = 32.4, and the bar fills as waitTime counts down from
-            // 32.4.
-            float sk = (waitTimeMax-(index * waitTimeMax * 0.23f));
-            waitTimeSlider.value = (sk - waitTime) / sk;
+            // and index 2, stageWaitTime = 60 - 27.6 = 32.4, and the bar fills as waitTime counts
+            // down from 32.4.
+            float stageWaitTime = (waitTimeMax-(index * waitTimeMax * 0.23f));
+            waitTimeSlider.value = (stageWaitTime - waitTime) / stageWaitTime;
         }
         //更新白圈圈信息
         minCircle.radius = SerializeMinValue;

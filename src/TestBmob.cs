@@ -29,9 +29,9 @@ public class TestBmob : MonoBehaviour
         bmobUnity = gameObject.GetComponent<BmobUnity>();
 
         // Loads Props rows where isDrop is true. Needs a BmobUnity component on this GameObject.
-        BmobQuery dateBmobQuery = new BmobQuery();
-        dateBmobQuery.WhereEqualTo("isDrop", true);
-        bmobUnity.Find<PropsServerData>("Props", dateBmobQuery, (resp, exception) =>
+        BmobQuery propsBmobQuery = new BmobQuery();
+        propsBmobQuery.WhereEqualTo("isDrop", true);
+        bmobUnity.Find<PropsServerData>("Props", propsBmobQuery, (resp, exception) =>
         {
             if (exception != null)
             {
